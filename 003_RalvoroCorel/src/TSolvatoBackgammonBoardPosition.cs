@@ -1,0 +1,352 @@
+namespace Ralvoro.Corel
+{
+    using Ralvoro.Interfaces;
+    using Ralvoro.Types;
+    using Ralvoro.Utils;
+    using System;
+    using System.IO;
+
+    /// <summary>
+    /// Standard board. The indexer resolves positions through the home player's view when Reflect
+    /// is set, so every caller must pass the player it means.
+    /// </summary>
+    internal class TSolvatoBackgammonBoardPosition : TSolvatoBoardPositionBase, ISolvatoBoardPosition, ISolvatoSerializableObject
+    {
+        public TSolvatoBackgammonBoardPosition(bool aReflect)
+        {
+            for (int i = 0; i < 0x1a; i++)
+            {
+                this.FPositions[i] = new TSolvatoCheckerPosition();
+            }
+            this.Reflect = aReflect;
+        }
+
+        public TSolvatoBackgammonBoardPosition()
+        {
+            for (int i = 0; i < 0x1a; i++)
+            {
+                this.FPositions[i] = new TSolvatoCheckerPosition();
+            }
+            this.Reflect = false;
+        }
+
+        /// <summary>
+        /// Index 0x19 (25) is off the board. A move to 25 or beyond only removes the checker from
+        /// its source and changes nothing else. Always returns true; no legality check is made
+        /// here.
+        /// </summary>
+        public bool ApplayMovement(int aMoveFrom, int aMoveTo, TSolvatoPlayerColor aPlayerId)
+        {
+            // The source is decremented before the colour comparison below, so a source that
+            // empties still keeps its colour until the last step.
+            this[aMoveFrom, aPlayerId].Count--;
+            if (aMoveTo < 0x19)
+            {
+                if ((this[aMoveTo, aPlayerId].Color == TSolvatoPlayerColor.dsNone) || (this[aMoveTo, aPlayerId].Color == this[aMoveFrom, aPlayerId].Color))
+                {
+                    this[aMoveTo, aPlayerId].Count++;
+                }
+                else
+                {
+                    // The destination held a single opposing checker, which is hit. It is recorded
+                    // at position 25 of the mover's view, and that slot is given the opponent's
+                    // colour.
+                    this[aMoveTo, aPlayerId].Count = 1;
+                    this[0x19, aPlayerId].Count++;
+                    switch (aPlayerId)
+                    {
+                        case TSolvatoPlayerColor.dsHome:
+                            this[0x19, aPlayerId].Color = TSolvatoPlayerColor.dsOpponent;
+                            break;
+
+                        case TSolvatoPlayerColor.dsOpponent:
+                            this[0x19, aPlayerId].Color = TSolvatoPlayerColor.dsHome;
+                            break;
+                    }
+                }
+                // This runs in both branches, so the destination always takes the mover's colour.
+                this[aMoveTo, aPlayerId].Color = this[aMoveFrom, aPlayerId].Color;
+            }
+            // Cleared only after the destination has copied the source colour; doing it earlier
+            // would paint the destination dsNone.
+            if (this[aMoveFrom, aPlayerId].Count == 0)
+            {
+                this[aMoveFrom, aPlayerId].Color = TSolvatoPlayerColor.dsNone;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// After clearing, each player's position 0 is given its own colour with a zero count. With
+        /// Reflect on, home's 0 and the opponent's 0 are different slots.
+        /// </summary>
+        public void ClearBoard()
+        {
+            for (int i = 0; i < 0x1a; i++)
+            {
+                this.FPositions[i].Color = TSolvatoPlayerColor.dsNone;
+                this.FPositions[i].Count = 0;
+            }
+            this[0, TSolvatoPlayerColor.dsOpponent].Color = TSolvatoPlayerColor.dsOpponent;
+            this[0, TSolvatoPlayerColor.dsHome].Color = TSolvatoPlayerColor.dsHome;
+        }
+
+        public ISolvatoBoardPosition Clone()
+        {
+            ISolvatoBoardPosition aCopy = new TSolvatoBackgammonBoardPosition(this.Reflect);
+            this.Clone(aCopy);
+            return aCopy;
+        }
+
+        /// <summary>
+        /// Copies slot by slot through the dsHome view on both boards. If the two boards differ in
+        /// Reflect, the layout ends up remapped.
+        /// </summary>
+        public void Clone(ISolvatoBoardPosition ACopy)
+        {
+            for (int i = 0; i < 0x1a; i++)
+            {
+                // Copies values into the existing objects of the target, so the two boards never
+                // share checker objects.
+                TSolvatoCheckerPosition position = this[i, TSolvatoPlayerColor.dsHome];
+                TSolvatoCheckerPosition position2 = ACopy[i, TSolvatoPlayerColor.dsHome];
+                position2.Set(position.Count, position.Color);
+            }
+        }
+
+        /// <summary>
+        /// The format must match Serialize: one Reflect flag, then 26 checker records.
+        /// </summary>
+        public void Deserialize(BinaryReader reader)
+        {
+            this.Reflect = reader.ReadBoolean();
+            for (int i = 0; i < 0x1a; i++)
+            {
+                this.FPositions[i].Deserialize(reader);
+            }
+        }
+
+        /// <summary>
+        /// Exact match on count and colour at all 26 positions, as seen through the home view.
+        /// </summary>
+        public bool Equal(ISolvatoBoardPosition anOtherBoard)
+        {
+            for (int i = 0; i <= 25; i++)
+            {
+                int count = this[i, TSolvatoPlayerColor.dsHome].Count;
+                TSolvatoPlayerColor color = this[i, TSolvatoPlayerColor.dsHome].Color;
+                int num3 = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Count;
+                TSolvatoPlayerColor color2 = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Color;
+                if ((count != num3) || (color != color2))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Counts must match, but colour is only compared as occupied or empty. dsBoth stands for
+        /// "any colour".
+        /// </summary>
+        public bool AbsEqual(ISolvatoBoardPosition anOtherBoard)
+        {
+            for (int i = 0; i <= 25; i++)
+            {
+                int count = this[i, TSolvatoPlayerColor.dsHome].Count;
+                TSolvatoPlayerColor color = this[i, TSolvatoPlayerColor.dsHome].Color;
+                if (color != TSolvatoPlayerColor.dsNone)
+                {
+                    color = TSolvatoPlayerColor.dsBoth;
+                }
+                int num3 = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Count;
+                TSolvatoPlayerColor color2 = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Color;
+                if (color2 != TSolvatoPlayerColor.dsNone)
+                {
+                    color2 = TSolvatoPlayerColor.dsBoth;
+                }
+                if ((count != num3) || (color != color2))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// A checker at position i is worth 25 - i pips. For example, 3 checkers at position 20
+        /// give 15. Slot 25 (borne off) is excluded.
+        /// </summary>
+        public int GetPips(TSolvatoPlayerColor aPlayerId)
+        {
+            int num = 0;
+            for (int i = 0; i < 0x19; i++)
+            {
+                if (this[i, aPlayerId].Color == aPlayerId)
+                {
+                    num += (0x19 - i) * this[i, aPlayerId].Count;
+                }
+            }
+            return num;
+        }
+
+        public bool HasCheckerInBar(TSolvatoPlayerColor aPlayerId)
+        {
+            return (this[0, aPlayerId].Count != 0);
+        }
+
+        /// <summary>
+        /// A position matches if the counts are equal, or if this board has more where the other
+        /// holds exactly IndicatorsHalfCount or IndicatorsHalfCount - 1 (26 or 25), which acts as a
+        /// wildcard. Colours are ignored.
+        /// </summary>
+        public bool Like(ISolvatoBoardPosition anOtherBoard)
+        {
+            for (int i = 0; i <= 25; i++)
+            {
+                int count = this[i, TSolvatoPlayerColor.dsHome].Count;
+                int num3 = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Count;
+                if ((count != num3) && ((count < num3) || ((num3 != TSolvatoConst.IndicatorsHalfCount) && (num3 != TSolvatoConst.IndicatorsHalfCount - 1))))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Assumes 15 checkers per side. Whatever is not on positions 0..24 counts as borne off, so
+        /// an empty side returns 15.
+        /// </summary>
+        public int OffCheckersCount(TSolvatoPlayerColor aPlayerId)
+        {
+            int num = 0;
+            for (int i = 0; i < 0x19; i++)
+            {
+                if (this[i, aPlayerId].Color == aPlayerId)
+                {
+                    num += this[i, aPlayerId].Count;
+                }
+            }
+            return (15 - num);
+        }
+
+        /// <summary>
+        /// Snapshots hold counts only, so every occupied slot gets dsBoth and colours are lost. An
+        /// index that is out of range leaves the board unchanged.
+        /// </summary>
+        public void ReadState(TSolvatoStateList fStates, int anIndex)
+        {
+            TSolvatoStateArray array = fStates.GetState(anIndex);
+            if (array != null)
+            {
+                for (int i = 0; i < 0x1a; i++)
+                {
+                    this.FPositions[i].Count = array.State[i];
+                    if (array.State[i] != 0)
+                    {
+                        this.FPositions[i].Color = TSolvatoPlayerColor.dsBoth;
+                    }
+                    else
+                    {
+                        this.FPositions[i].Color = TSolvatoPlayerColor.dsNone;
+                    }
+                }
+                // Snapshots are stored unreflected, so a reflected board swaps points 1..24 after
+                // loading.
+                if (this.Reflect)
+                {
+                    this.ReflectState();
+                }
+            }
+        }
+
+        public void Serialize(BinaryWriter writer)
+        {
+            writer.Write(this.Reflect);
+            for (int i = 0; i < 0x1a; i++)
+            {
+                this.FPositions[i].Serialize(writer);
+            }
+        }
+
+        /// <summary>
+        /// One byte per slot. Home counts are placed in the high nibble and opponent counts in the
+        /// low one, so any count above 15 would be truncated. For example, 2 home checkers give
+        /// 0x20.
+        /// </summary>
+        public string StateString
+        {
+            get
+            {
+                string str = "";
+                for (int i = 0; i <= 25; i++)
+                {
+                    byte num2 = (byte) this.FPositions[i].Count;
+                    if (this.FPositions[i].Color == TSolvatoPlayerColor.dsHome)
+                    {
+                        num2 = (byte) (num2 << 4);
+                    }
+                    str += TSolvatoStringUtils.StrPrint(num2);
+                }
+                return str;
+            }
+            set
+            {
+                string StrValue = value;
+                // Stops early on a short string, and slots that were not read keep their old
+                // values. A nonzero high nibble means home, and in that case the low nibble is
+                // dropped.
+                for (int i = 0; (StrValue != "") && (i < 0x1a); i++)
+                {
+                    byte num2 = TSolvatoStringUtils.StrScanfByte(ref StrValue);
+                    if ((num2 & 240) != 0)
+                    {
+                        this.FPositions[i].Color = TSolvatoPlayerColor.dsHome;
+                        this.FPositions[i].Count = num2 >> 4;
+                    }
+                    else
+                    {
+                        this.FPositions[i].Count = num2;
+                        if (num2 != 0)
+                        {
+                            this.FPositions[i].Color = TSolvatoPlayerColor.dsOpponent;
+                        }
+                        else
+                        {
+                            this.FPositions[i].Color = TSolvatoPlayerColor.dsNone;
+                        }
+                    }
+                }
+            }
+        }
+
+        public bool Reflect
+        {
+            get
+            {
+                return this.FReflect;
+            }
+            set
+            {
+                this.FReflect = value;
+            }
+        }
+
+        public TSolvatoCheckerPosition this[int aPos, TSolvatoPlayerColor aPlayerId]
+        {
+            get
+            {
+                return this.FPositions[this.GetIndexByPlayerColor(aPos, aPlayerId)];
+            }
+        }
+
+        TSolvatoCheckerPosition ISolvatoBoardPosition.this[int aPos, TSolvatoPlayerColor aPlayerId]
+        {
+            get
+            {
+                return this.FPositions[this.GetIndexByPlayerColor(aPos, aPlayerId)];
+            }
+        }
+    }
+}
