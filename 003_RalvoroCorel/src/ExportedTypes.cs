@@ -3,7 +3,7 @@ namespace Ralvoro.Corel
 	/// <summary>
 	/// Kinds of player action; atSkipMove is a pass and atGameEnd marks the end of a game.
 	/// </summary>
-	public enum TSolvatoActionType { atMove, atSkipMove, atDouble, atGameEnd };
+	public enum TSolvatoActionType { atMove, atSkipMove, atDouble, atGameEnd, PlayingMove = atMove, BearingMove = atSkipMove, Passing = atDouble };
 
 	public delegate void TSolvatoEvent();
 

@@ -17,6 +17,15 @@ namespace Ralvoro.Corel
 			Color = aColor;
 			Count = aCount;
 		}
+
+		/// <summary>
+		/// Copies into the argument; this instance is left unchanged.
+		/// </summary>
+		public void Clone(TSolvatoCheckerPosition ACheckerPosition)
+		{
+			ACheckerPosition.Count = this.Count;
+			ACheckerPosition.Color = this.Color;
+		}
 		public override string ToString()
 		{
 			return String.Format("{0}:{1}", Count, Color);

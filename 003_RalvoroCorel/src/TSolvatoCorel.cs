@@ -895,7 +895,7 @@ namespace Ralvoro.Corel
             }
             FDeviceManager.OnReceiveDatagram += new TSolvatoDatagramEvent(DoOnRecieveDatagram);
             FDeviceManager.OnPostDatagram += new TSolvatoDatagramEvent(DoOnPostDatagram);
-            FBoardDevicePainter = new TSolvatoDevicePainter(FBoardAutomat.Board, FDeviceManager);
+            FBoardDevicePainter = new TSolvatoDevicePainter(FBoardAutomat.Board, FDeviceManager, FSoundPlayer);
             FDatagramHandler = new TSolvatoDatagramHandler();
             FDatagramHandler.BoardAutomat = FBoardAutomat;
         }

@@ -45,6 +45,11 @@ namespace Ralvoro.Corel
         public ushort U = 0;
 
         /// <summary>
+        /// The Corel's name for U: the dice of the current roll, as Die1*10+Die2.
+        /// </summary>
+        public ushort DieCombination { get { return U; } set { U = value; } }
+
+        /// <summary>
         /// Unique Id.
         /// </summary>
         public Int32 Id = 0;

@@ -308,7 +308,7 @@ namespace Ralvoro.Inet
 			adder.Start();
 		}
 
-		public void AddMove(Guid guid, int game_no, int move_no, string[] move_str, string move_record)
+		public void AddMove(Guid guid, int game_no, int move_no, string[] move_str, string move_record = "")
 		{
 			Thread adder = new Thread(new ThreadStart(() =>
 			{

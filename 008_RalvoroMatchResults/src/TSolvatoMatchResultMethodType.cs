@@ -11,6 +11,7 @@ namespace Ralvoro.MatchResults
 		Method3Points30 = 2,
 		Method1Points20 = 3,
 		Method2Points20 = 4,
-		Method3Points20 = 5
+		Method3Points20 = 5,
+		mrtCustom = Method1Points30
 	}
 }

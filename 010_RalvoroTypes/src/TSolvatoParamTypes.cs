@@ -21,7 +21,13 @@ namespace Ralvoro.Types {
 
   public enum RulesType {
     Backgammon,
-    RussianBackgammon
+    RussianBackgammon,
+    grtBackgammon = Backgammon,
+    SolvatoRlBackgammon = Backgammon,
+    BACKGAMMON = Backgammon,
+    grtLongBackgammon = RussianBackgammon,
+    SolvatoRlLongBackgammon = RussianBackgammon,
+    ltLongBackgammon = RussianBackgammon
   }
 
   public enum TSolvatoSide {
@@ -33,7 +39,11 @@ namespace Ralvoro.Types {
     MatchBegin,
     MatchEnd,
     GameBegin,
-    GameEnd
+    GameEnd,
+    ceMatchBegin = MatchBegin,
+    ceMatchEnd = MatchEnd,
+    ceGameBegin = GameBegin,
+    ceGameEnd = GameEnd
   }
 
   public enum TSolvatoCorelState {
@@ -41,13 +51,25 @@ namespace Ralvoro.Types {
     IsPlaying,
     Delayed,
     Finished,
+    csNotListeningNoMatch = Created,
+    csListeningMatchInProgress = IsPlaying,
+    csNotListeningMatchInProgress = Delayed,
+    csNotListeningMatchOver = Finished
   }
 
   public enum TSolvatoGameWinType {
     DropDouble,
     Normal,
     Gammon,
-    Backgammon
+    Backgammon,
+    SOLVATO_GAME_WON = Normal,
+    SolvatoWinTypeSingle = Normal,
+    SOLVATO_GAME_WON_GAMMON = Gammon,
+    SolvatoWinTypeGammon = Gammon,
+    SOLVATO_GAME_WON_BACKGAMMON = Backgammon,
+    SolvatoWinTypeBackgammon = Backgammon,
+    Propose = DropDouble,
+    gwtRes = DropDouble
   }
 
   public enum TSolvatoPlayerState {    
@@ -93,7 +115,62 @@ namespace Ralvoro.Types {
     PassGammonAccept,
     PassAccept,
     WaitForPassAccept,    
-    SkipMoving
+    SkipMoving,
+    SolvatoPlStWaitStart,
+    psChoicePassToDouble,
+    psChoicePlay,
+    psChoicePlayToDouble,
+    psChoiceToPass,
+    psChoicedToPlay,
+    psCoinToss,
+    psEndBackgammonGo,
+    psEndGameGo,
+    psEndGammonGo,
+    psEndMatchGo,
+    psIdle,
+    psInit,
+    psOfferDouble,
+    psWaitBlackClock,
+    psWaitDeclineTiming,
+    psWaitDoubleChoice,
+    psWaitDoubleDice,
+    psWaitEndReport,
+    psWaitGetTiming,
+    psWaitNextMove,
+    psWaitNextRoll,
+    psWaitPlayToDoubleChoice,
+    psWaitStatusReport,
+    psWaitWhiteClock,
+    psWhiteEndGameCalc,
+    SolvatoPlStMatchOver = None,
+    SolvatoPlStThrowDice = PlayerNotSelected,
+    SolvatoPlStThrowDiceWait = WaitForMoveAccept,
+    SolvatoPlStWaitMove = Inactive,
+    SOLVATO_PLAYER_WAIT = Inactive,
+    SolvatoPlStDoRoll = DiceOrDouble,
+    SolvatoPlStDoRollReDouble = Dice,
+    SolvatoPlStDoReRoll = FirstDice,
+    SolvatoPlStDoMove = Roll,
+    SolvatoPlStWrongPlay = MoveMaking,
+    SolvatoPlStWrongPlayNotUse = WrongMoveMade,
+    SOLVATO_PLAYER_WARNING = WrongMoveMade,
+    SolvatoPlStWaitDoubleMove = DoubleConfirm,
+    SolvatoPlStWaitTakeMove = TakeConfirm,
+    SolvatoPlStWaitPassMove = PassConfirm,
+    SolvatoPlStWaitDouble = DoubleAccepting,
+    SolvatoPlStWaitDoubleRep = DoubleAcceptingBeaver,
+    SolvatoPlStWaitBeaver = BeaverAccepting,
+    SolvatoPlStWaitSkipMoveMove = SkipMoving,
+    SolvatoPlStFirstMove = MoveAccepting,
+    SolvatoPlStFirstDoMove = MoveAcceptingOk,
+    SolvatoPlStWaitFinish = LastMoveAccepting,
+    SolvatoPlStAverageStart = InitBoard,
+    SOLVATO_PLAYER_PREVIEW = InitBoard,
+    SolvatoPlStResignNormal = PassAccept,
+    SolvatoPlStResignWait = WaitForPassAccept,
+    SolvatoPlStResignGammonOffered = PassGammonAccept,
+    SolvatoPlStResignNormalOffered = PassNormalAccept,
+    SolvatoPlStResignSelection = PassTypeSelect
   }
 
   public enum TSolvatoPlayerActivity {
@@ -120,7 +197,19 @@ namespace Ralvoro.Types {
     Position,
     TimeIsUp,
     Roll,
-    Info
+    Info,
+    SOLVATO_PAUSE = Pause,
+    SOLVATO_RDICE = Dice,
+    SOLVATO_ACCEPT = Take,
+    SOLVATO_REDOUBLE = Double,
+    SOLVATO_NEXTMOVE = Pass,
+    SOLVATO_BEAVER = Beaver,
+    SOLVATO_MOVE = Ok,
+    SOLVATO_UNLOAD = Reset,
+    SOLVATO_SETACTIVEPLAYER = Position,
+    SOLVATO_SUTAKET = TimeIsUp,
+    SOLVATO_DICETHROW = Roll,
+    SOLVATO_STATUS = Info
   }
 
   public enum TSolvatoSound {
@@ -139,20 +228,41 @@ namespace Ralvoro.Types {
     GameOver,
     GameStart,
     Resign,
-    InitBoard
+    InitBoard,
+    bsNone = None,
+    bzmsndNone = None,
+    bzmsndDice = Roll,
+    bzmsndClick = Die,
+    bzmsndWrong = Error,
+    bzmsndMove = Move,
+    bzmsndBearOff = SkipMove,
+    bzmsndRate = Double,
+    bzmsndBeaver = Beaver,
+    bzmsndPass = Take,
+    bzmsndLose = Pass,
+    bzmsndCancel = Reset,
+    bzmsndEnd = GameOver,
+    bzmsndStart = GameStart,
+    bzmsndInvite = Resign,
+    bzmsndAccept = InitBoard
   }
 
   public enum TSolvatoMatchWinType {
     Scores,
     FixedGames,
-    MoneyGame    
+    MoneyGame,
+    mtNPoints = Scores,
+    SOLVATO_WIN_BY_ONE_GAME = FixedGames,
+    SOLVATO_WIN_BY_JACOBIAN = MoneyGame
   }
 
   public enum TSolvatoDiceSetType {
     Manual,
     Generate,
     CommonDice,
-    FromFile
+    FromFile,
+    dsUseNoDice = Manual,
+    SOLVATO_DICE_IN_BOARD = Manual
   }
 
   // buttons disable and enable definition for different states
@@ -177,7 +287,34 @@ namespace Ralvoro.Types {
     /// <summary>
     /// All six die buttons plus Doublet: 1+2+4+8+16+32+64 = 127.
     /// </summary>
-    AllDice = 1 + 2 + 4 + 8 + 16 + 32 + 64
+    AllDice = 1 + 2 + 4 + 8 + 16 + 32 + 64,
+    SOLVATO_NOBTN = None,
+    Nan = None,
+    SOLVATO_BUTTON1 = Die1,
+    NormalResign = Die1,
+    SOLVATO_BUTTON2 = Die2,
+    GammonResign = Die2,
+    SOLVATO_BUTTON3 = Die3,
+    SOLVATO_BUTTON4 = Die4,
+    SOLVATO_BUTTON5 = Die5,
+    SOLVATO_BUTTON6 = Die6,
+    SOLVATO_BUTTONALL = Doublet,
+    DoubleDice = Doublet,
+    SOLVATO_THROWDICE = Roll,
+    SOLVATO_ACCEPT = Take,
+    Yes = Take,
+    SOLVATO_REDOUBLE = Double,
+    RollDouble = Double,
+    SOLVATO_PASS = Pass,
+    No = Pass,
+    SOLVATO_UNLOAD = Clear,
+    Cancel = Clear,
+    SOLVATO_MOVE = Ok,
+    SOLVATO_BEAVER = Beaver,
+    SOLVATO_INFO = Info,
+    SOLVATO_SWITCHPLAYERS = Position,
+    Red = Position,
+    RollDice = AllDice
   }
 
   /// <summary>
@@ -187,13 +324,31 @@ namespace Ralvoro.Types {
     None,
     Black, 
     White,
-    NotEmpty
+    NotEmpty,
+    pcNone = None,
+    SolvatoPlayerNone = None,
+    SOLVATO_NO_PLAYER = None,
+    NoColor = None,
+    dsNone = None,
+    pcBlack = Black,
+    SolvatoPlayerBlack = Black,
+    BLACK = Black,
+    SOLVATO_BLACK_PLAYER = Black,
+    dsHome = Black,
+    pcWhite = White,
+    SolvatoPlayerWhite = White,
+    WHITE = White,
+    SOLVATO_WHITE_PLAYER = White,
+    dsOpponent = White,
+    dsBoth = NotEmpty
   }
 
   public enum TSolvatoPipsInfo {
     None,
     Your,
-    Both
+    Both,
+    SOLVATO_SHOW_PIPS = Your,
+    SOLVATO_SHOW_OPPONENT_PIPS = Both
   }
 
   public enum TSolvatoMatchMode {
@@ -211,7 +366,10 @@ namespace Ralvoro.Types {
     [Description(".solvato")]
     SOLVATO,
     [Description(".jf")]
-    JellyFish
+    JellyFish,
+    ffSgfFormat = SGF,
+    ffSolvatoFormat = SOLVATO,
+    ffJellyFish = JellyFish
   }
 
   /// <summary>
@@ -241,7 +399,54 @@ namespace Ralvoro.Types {
     PassGammonAccepting,
     PassAccepting,
     InitBoard,
-    LookMode
+    LookMode,
+    SOLVATO_ASK_FOR_BEAVER,
+    SOLVATO_ASK_FOR_CONFIRM_DOUBLE_PASSING,
+    SOLVATO_ASK_FOR_CONFIRM_PASSING,
+    SOLVATO_ASK_FOR_CONFIRM_RATING,
+    SOLVATO_ASK_FOR_LOSING_THE_MATCH,
+    SOLVATO_ASK_FOR_REDOUBLE,
+    SOLVATO_ASK_FOR_RESIGNING,
+    SOLVATO_ENDING_GAME,
+    SOLVATO_NOT_INITIALISED,
+    SOLVATO_WAITING_TO_START,
+    SOLVATO_WAIT_FIRST_DICE,
+    SOLVATO_WAIT_FOR_BEAVER_EVAL,
+    SOLVATO_WAIT_GET_POSITION_ID,
+    SOLVATO_WAIT_SET_UP_BOARD,
+    SOLVATO_WAIT_TO_SUBMIT_ALL_MOVES,
+    SOLVATO_WAIT_TO_SUBMIT_FIRST_DICE,
+    SOLVATO_WAIT_TO_SUBMIT_NEXT_DICE,
+    SOLVATO_WAIT_TO_SUBMIT_NEXT_MOVE,
+    SOLVATO_WAIT_TO_SUBMIT_REGULAR_DICE,
+    SOLVATO_WAIT_TO_SUBMIT_RESIGNING_DOUBLE,
+    SOLVATO_WAIT_TO_SUBMIT_RESIGNING_TRIPPLE,
+    SOLVATO_WAIT_TO_SUBMIT_UNABLE_FROM_BAR,
+    gsChoicePassToDouble,
+    gsChoicePlay,
+    gsChoicePlayToDouble,
+    gsChoiceToPass,
+    gsChoicedToDouble,
+    gsChoicedToPlay,
+    gsCoinToss,
+    gsEndBackgammonGo,
+    gsEndGameGo,
+    gsEndGammonGo,
+    gsEndMatchGo,
+    gsEndStartGetTiming,
+    gsGameBegin,
+    gsMatchOver,
+    gsOfferDouble,
+    gsStartClockBlack,
+    gsStartClockWhite,
+    gsStartDoubleDice,
+    gsStartGetTiming,
+    gsStartWaitNextMove,
+    gsStartWaitNextMoveReport,
+    gsStartWhiteEndGameCalc,
+    gsCanceled = SOLVATO_NOT_INITIALISED,
+    gsStartBoard = SOLVATO_WAITING_TO_START,
+    gsMatchBegin = SOLVATO_WAITING_TO_START
   }
 
 }

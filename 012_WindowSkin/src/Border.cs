@@ -733,9 +733,4 @@ namespace WindowSkin
 			base.OnCreateControl ();
 		}
 	}
-	/// <summary>
-	/// Both delegates return void and receive only event data, with no sender.
-	/// </summary>
-	public delegate void OnFormMoved(MoveFormEventArgs e);
-	public delegate void OnFormMinimized(EventArgs e);
 }

@@ -8,10 +8,6 @@ namespace WindowSkin
     using System.Text;
     using System.Windows.Forms;
     using System.Drawing.Drawing2D;
-	public delegate void ObjectListViewDrawItem(ObjectListViewDrawItemArgs e);
-
-	public delegate string ObjectListViewGetItemString(object obj,int colIndex);
-
 	/// <summary>
 	/// Carries one cell or header to draw. ColumnIndex is -1 until a column is given.
 	/// </summary>
