@@ -359,7 +359,7 @@ namespace Ralvoro.Corel
 			return FHighlightedButtons.Contains(aBtnCode);
 		}
 
-		private string FDisplayText;
+		private string FDisplayText = "";
 
 		public string DisplayText
 		{
