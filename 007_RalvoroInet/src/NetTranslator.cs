@@ -131,10 +131,12 @@ namespace Ralvoro.Inet
 				stream.Write(utfbytes, 0, utfbytes.Length);
 				stream.Close();
 
-				HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse();
-
+				// The response is closed so that its connection goes back to the pool.
+				using (HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse())
+				{
 				StreamReader responseStream = new StreamReader(httpResponse.GetResponseStream());
 				return responseStream.ReadToEnd();
+				}
 			}
 			catch (WebException)
 			{
@@ -248,10 +250,11 @@ namespace Ralvoro.Inet
 			stream.Write(buffer, 0, buffer.Length);
 			stream.Close();
 
-			HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse();
-
+			using (HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse())
+			{
 			StreamReader responseStream = new StreamReader(httpResponse.GetResponseStream());
 			responseStream.ReadToEnd();
+			}
 		}
 
 		private string saveMove(int match_id, int move_key, string move_str, string move_rec)

@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Ralvoro.Corel;
+using Ralvoro.Inet;
+using Ralvoro.Types;
+using Xunit;
+
+namespace Ralvoro.Tests
+{
+    /// <summary>
+    /// A socat pty pair: the program's port at Link, the board's end opened here.
+    /// </summary>
+    public sealed class PtyPair : IDisposable
+    {
+        readonly Process socat;
+        public readonly string Link = Path.Combine(Path.GetTempPath(), "pty-" + Guid.NewGuid().ToString("N"));
+        public readonly FileStream Board;
+
+        public PtyPair()
+        {
+            socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={Link} pty,raw,echo=0,link={Link}.board") { UseShellExecute = false });
+            for (int i = 0; i < 50 && !(File.Exists(Link) && File.Exists(Link + ".board")); i++) Thread.Sleep(100);
+            Board = new FileStream(Link + ".board", FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+        }
+
+        public void Write(string s)
+        {
+            var b = Encoding.GetEncoding(28591).GetBytes(s);
+            Board.Write(b, 0, b.Length);
+            Board.Flush();
+        }
+
+        readonly byte[] buffer = new byte[4096];
+        System.Threading.Tasks.Task<int> pending;
+
+        /// <summary>Reads what the program wrote until it has gone quiet for 1.5 seconds.</summary>
+        public string ReadAvailable()
+        {
+            var text = new StringBuilder();
+            while (true)
+            {
+                pending = pending ?? Board.ReadAsync(buffer, 0, buffer.Length);
+                if (!pending.Wait(1500)) return text.ToString();
+                text.Append(Encoding.GetEncoding(28591).GetString(buffer, 0, pending.Result));
+                pending = null;
+            }
+        }
+
+        public void Dispose()
+        {
+            if (!socat.HasExited) socat.Kill();
+        }
+    }
+
+    public class ComManagerTests
+    {
+        [Fact]
+        public void SplitStreamGivesWholeDatagramsAndEmptyButtonFramesAreDropped()
+        {
+            using (var pty = new PtyPair())
+            {
+                var got = new List<TSolvatoDatagram>();
+                var manager = new TSolvatoComManager();
+                manager.OnReceiveDatagram += dg => { lock (got) got.Add(dg); };
+                manager.PortName = pty.Link;
+                Assert.True(manager.Connect());
+                string start = BoardDriver.PM(BoardDriver.Start(), TSolvatoButtons.Ok, TSolvatoButtons.None).ToString();
+                string idle = BoardDriver.PM(BoardDriver.Start(), TSolvatoButtons.None, TSolvatoButtons.None).ToString();
+                string roll = BoardDriver.PM(BoardDriver.Start(), TSolvatoButtons.None, TSolvatoButtons.Die3).ToString();
+                string stream = "noise" + start + idle + roll;
+                pty.Write(stream.Substring(0, 20));
+                Thread.Sleep(300);
+                pty.Write(stream.Substring(20));
+                for (int i = 0; i < 30 && got.Count < 2; i++) Thread.Sleep(100);
+                Thread.Sleep(300);
+                manager.Disconnect();
+                Assert.Equal(2, got.Count);
+                var first = (TSolvatoDatagramPM)got[0];
+                Assert.Equal((ushort)TSolvatoButtons.Ok, first.T1);
+                Assert.Equal(BoardDriver.PM(BoardDriver.Start(), 0, 0).F, first.F);
+                Assert.Equal((ushort)TSolvatoButtons.Die3, ((TSolvatoDatagramPM)got[1]).T2);
+            }
+        }
+
+        [Fact]
+        public void CorelListeningOnThePortStartsTheGameAndAnswersTheBoard()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "listen-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string old = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = dir;
+            try
+            {
+                using (var pty = new PtyPair())
+                {
+                    var corel = new TSolvatoCorel("");
+                    corel.Match.MatchParameters.New();
+                    corel.Match.MatchParameters.DiceSet.DiceSetType = TSolvatoDiceSetType.Manual;
+                    corel.NewMatch();
+                    corel.StartListenCom(pty.Link);
+                    Assert.True(corel.IsListeningPort);
+                    pty.ReadAvailable();
+                    pty.Write(BoardDriver.PM(BoardDriver.Start(), TSolvatoButtons.Ok, TSolvatoButtons.None).ToString());
+                    string answer = pty.ReadAvailable();
+                    corel.StopListenCom();
+                    Assert.Equal(1, corel.Match.GameCount);
+                    Assert.Contains("\x02LED", answer);
+                    Assert.Contains("\x02P2D1", answer);
+                    Assert.Contains("\x02P1D2", answer);
+                }
+            }
+            finally { Environment.CurrentDirectory = old; }
+        }
+    }
+
+    public class NetTranslatorTests
+    {
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        [Fact]
+        public void MatchIsRegisteredAndQueuedMovesGoInKeyOrder()
+        {
+            int port = FreePort();
+            string dir = Path.Combine(Path.GetTempPath(), "upload-" + Guid.NewGuid().ToString("N"));
+            string server = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/upload_server.py");
+            var proc = Process.Start(new ProcessStartInfo("python3", $"\"{server}\" {port} \"{dir}\"") { UseShellExecute = false });
+            try
+            {
+                Thread.Sleep(1000);
+                var p = new TSolvatoMatchParameters();
+                p.New();
+                p.White.Name = "Anna"; p.Black.Name = "Bert";
+                var net = new NetTranslator("http://127.0.0.1:" + port, "club", "secret");
+                net.AddMatch(p);
+                Thread.Sleep(200);
+                net.AddMove(p.MatchGuid, 2, 0, new[] { ";set[g2]" });
+                net.AddMove(p.MatchGuid, 1, 1, new[] { ";B[42ccae]", ";W[double]" }, "01:B(2,4) 8/4;6/4");
+                net.AddMove(p.MatchGuid, 1, 0, new[] { ";set[g1]" });
+                net.AddMatchFile(p.MatchGuid, "SGF", "(;FF[4])");
+                net.Start();
+                string log = Path.Combine(dir, "received.log");
+                for (int i = 0; i < 100 && !(File.Exists(log) && File.ReadAllText(log).Contains("g2")); i++) Thread.Sleep(100);
+                net.Stop();
+                var moves = File.ReadAllLines(log).Where(l => l.Contains("\"move\"") && !l.Contains("\"move_key\": \"00\"")).ToArray();
+                Assert.Contains("\"command\": \"match\"", File.ReadAllText(log));
+                Assert.Equal(4, moves.Length);
+                Assert.Contains("\"move_key\": \"10000\"", moves[0]);
+                Assert.Contains("\"move_key\": \"10001\"", moves[1]);
+                Assert.Contains("01:B(2,4)", moves[1]);
+                Assert.Contains("double", moves[2]);
+                Assert.Contains("\"move_key\": \"20000\"", moves[3]);
+                Assert.Equal("(;FF[4])", File.ReadAllText(Path.Combine(dir, p.MatchGuid + ".SGF")));
+            }
+            finally { proc.Kill(); }
+        }
+    }
+}
