@@ -182,6 +182,7 @@ namespace WindowSkin
 			rCaption = new Rectangle(new Point(3, 3), new Size(this.Width - MoveBorderSize * 2, 12));
 			rClose = new Rectangle(this.Width - ButtonWidth - 4, 6, ButtonWidth, ButtonWidth);
 			rMinimize = new Rectangle(this.Width - ButtonWidth * 2 - 8, 6, ButtonWidth, ButtonWidth);
+			SetRegion();
 			Invalidate();
 		}
 		protected override void Dispose(bool disposing)
@@ -414,6 +415,16 @@ namespace WindowSkin
 				if (MinimizedBox)
 					DrawButtonMinimize(gr, false);
 			}
+		}
+		/// <summary>
+		/// Mono cannot cut the hole out of a child window's Region, so there the frame would cover
+		/// the control it frames; under Mono it is shown on forms only.
+		/// </summary>
+		protected override void OnParentChanged(EventArgs e)
+		{
+			base.OnParentChanged(e);
+			if (Type.GetType("Mono.Runtime") != null)
+				Visible = Parent is Form;
 		}
 		protected override void OnPaint(PaintEventArgs e)
 		{
