@@ -168,4 +168,25 @@ namespace Ralvoro.Tests
             finally { proc.Kill(); }
         }
     }
+    public class ComPortTests
+    {
+        [Fact]
+        public void PosReadsThePressedPointsOfAPlayMoveDatagram()
+        {
+            var com = new Ralvoro.ComPort.TSolvatoComPort();
+            var pm = new TSolvatoDatagramPM { T1 = (ushort)TSolvatoButtons.Ok, T2 = (ushort)TSolvatoButtons.Die3 };
+            pm.F[2] = 5;
+            pm.F[12] = 1 << 10;
+            com.DoOnRecieveDatagram(pm);
+            Assert.True(com.Pos(2, 0));
+            Assert.False(com.Pos(2, 1));
+            Assert.True(com.Pos(2, 2));
+            Assert.True(com.Pos(12, 10));
+            Assert.False(com.Pos(13, 0));
+            Assert.False(com.Pos(2, 11));
+            Assert.Equal((int)TSolvatoButtons.Die3, com.Player2.Mask);
+            com.DoOnRecieveDatagram(new TSolvatoDatagramLED());
+            Assert.True(com.Pos(2, 0));
+        }
+    }
 }

@@ -79,5 +79,57 @@ namespace Ralvoro.Tests
             Assert.Equal("Anna", ((Player)view[0]).Name);
             Assert.Equal("Cleo", ((Player)view[2]).Name);
         }
+        class ClickableCheckList : CheckList
+        {
+            public void ClickAt(int x, int y) { OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
+        }
+
+        [Fact]
+        public void CheckListChecksBySetCheckedAndByAClickOnTheBox()
+        {
+            var list = new ClickableCheckList { Height = 136 };
+            foreach (var name in new[] { "Anna", "Bert", "Cleo" }) list.Add(name);
+            list.Add("Dora", true);
+            list.SetChecked(1, CheckState.Checked);
+            Assert.Equal(new object[] { "Bert" }, list.CheckedObjects);
+            list.SelectedIndex = 2;
+            list.ClickAt(10, 5);
+            Assert.Equal(new object[] { "Bert", "Cleo" }, list.CheckedObjects);
+            list.ClickAt(60, 5);
+            Assert.Equal(2, list.CheckedObjectsCount);
+            list.SelectedIndex = 3;
+            list.ClickAt(10, 5);
+            Assert.Equal(2, list.CheckedObjectsCount);
+        }
+
+        [Fact]
+        public void NumberDeviderShiftIsCappedByTheSmallerStartAndInitWantsValuesThatCancel()
+        {
+            var devider = new NumberDevider();
+            devider.Init(120, 80, 30, -30, 30);
+            Assert.Equal(30, devider.LeftValue);
+            var left = (IButtonControl)typeof(NumberDevider).GetField("btnLeft", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(devider);
+            left.PerformClick();
+            left.PerformClick();
+            Assert.Equal(80, devider.LeftValue);
+            Assert.Equal(-80, devider.RightValue);
+            Assert.ThrowsAny<Exception>(() => devider.Init(120, 80, 20, -10, 10));
+            Assert.ThrowsAny<Exception>(() => devider.Init(120, 80, 15, -15, 10));
+        }
+
+        [Fact]
+        public void PaletteFromPictureTakesTheColourRunsOfTheMiddleRow()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".png");
+            using (var bitmap = new Bitmap(4, 3))
+            {
+                Color[] row = { Color.Red, Color.Red, Color.Blue, Color.Red };
+                for (int x = 0; x < 4; x++) { bitmap.SetPixel(x, 1, row[x]); bitmap.SetPixel(x, 0, Color.Green); }
+                bitmap.Save(file, System.Drawing.Imaging.ImageFormat.Png);
+            }
+            var colors = PaletteControl.PaletteFromPicture(file);
+            Assert.Equal(new[] { Color.Red.ToArgb(), Color.Blue.ToArgb(), Color.Red.ToArgb() }, Array.ConvertAll(colors, c => c.ToArgb()));
+            Assert.Null(PaletteControl.PaletteFromPicture(file + ".missing"));
+        }
     }
 }
