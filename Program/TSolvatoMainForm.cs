@@ -44,23 +44,19 @@ namespace Ralvoro
             ClientSize = new Size(1010, 640);
             StartPosition = FormStartPosition.CenterScreen;
 
-            pnlBoard.SetBounds(10, 28, 520, 430);
             pnlBoard.BackColor = Palette.BackColor;
             pnlBoard.Paint += PaintBoard;
-            Place(pnlBoard);
+            Place(pnlBoard, 10, 28, 520, 430);
             Place(lblClocks, 10, 462, 520, 20);
             Place(lblState, 10, 482, 520, 20);
-            lstLog.SetBounds(10, 504, 520, 126);
-            Place(lstLog);
+            Place(lstLog, 10, 504, 520, 126);
 
-            lstGames.SetBounds(540, 28, 220, 200);
             lstGames.Columns.Add(new ObjectListViewColumn { Name = "GameNo", Text = "Game", Width = 50 });
             lstGames.Columns.Add(new ObjectListViewColumn { Name = "GameResult", Text = "Result", Width = 100, ConvertValueString = true });
             lstGames.Columns.Add(new ObjectListViewColumn { Name = "MoveCount", Text = "Moves", Width = 50 });
             lstGames.GetCellString += GameResultString;
-            Place(lstGames);
-            lstMoves.SetBounds(540, 234, 220, 396);
-            Place(lstMoves);
+            Place(lstGames, 540, 28, 220, 200);
+            Place(lstMoves, 540, 234, 220, 396);
 
             int y = 28;
             Place(new Label { Text = "Port" }, 770, y, 230, 16);
@@ -96,11 +92,6 @@ namespace Ralvoro
         private void Place(Control aControl, int x, int y, int width, int height)
         {
             aControl.SetBounds(x, y, width, height);
-            Place(aControl);
-        }
-
-        private void Place(Control aControl)
-        {
             Controls.Add(aControl);
         }
 
