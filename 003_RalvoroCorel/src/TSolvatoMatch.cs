@@ -88,8 +88,7 @@ namespace Ralvoro.Corel
                     TSgfMatch aSgfMatch = new TSgfMatchParser().Parse(File.ReadAllText(aDiceSet.Filename));
                     for (int i = 0; i < aSgfMatch.GameCount; i++)
                     {
-                        TSgfMove aHead = aSgfMatch[i][0];
-                        TSgfValue aDice = aHead == null ? null : (aHead["MI"] != null && aHead["MI"]["DICE"] != null ? aHead["MI"]["DICE"] : (aHead["RU"] != null ? aHead["RU"]["DICE"] : null));
+                        TSgfValue aDice = SgfDice(aSgfMatch[i][0]);
                         if (aDice != null)
                             FDiceIterator.AddSgfDiceSet(aDice.Value);
                     }
@@ -97,6 +96,18 @@ namespace Ralvoro.Corel
             }
             Store();
             Fire(OnMatchBegin);
+        }
+
+        /// <summary>
+        /// The dice that TSolvatoGame.ToSgfString appends to the last attribute of a game's head:
+        /// MI, or RU in a Crawford game.
+        /// </summary>
+        private static TSgfValue SgfDice(TSgfMove aHead)
+        {
+            foreach (string aName in new string[] { "RU", "MI" })
+                if (aHead != null && aHead[aName] != null && aHead[aName]["DICE"] != null)
+                    return aHead[aName]["DICE"];
+            return null;
         }
 
         /// <summary>
