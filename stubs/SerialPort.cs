@@ -1,7 +1,8 @@
 // Stand-in for System.IO.Ports.SerialPort, compiled into the Corel and SerialPortList parts when
 // UseSerialPortStandIn is true (Directory.Build.props). Mono's SerialPort can neither open a
 // pseudo-terminal nor raise DataReceived, so this one opens PortName as a file (a serial device or
-// a socat pty such as stubs/board.py makes) and raises DataReceived from a reader thread.
+// a socat pty such as stubs/board.py makes) and raises DataReceived from a reader thread. Reading
+// and writing go through two streams: Mono's FileStream is not safe to share between threads.
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -13,6 +14,7 @@ namespace System.IO.Ports
     {
         private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
         private FileStream FStream;
+        private FileStream FWriteStream;
         private Thread FReader;
         private readonly StringBuilder FReceived = new StringBuilder();
 
@@ -29,7 +31,8 @@ namespace System.IO.Ports
 
         public void Open()
         {
-            FStream = new FileStream(PortName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+            FStream = new FileStream(PortName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+            FWriteStream = new FileStream(PortName, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
             FileStream stream = FStream;
             FReader = new Thread(() => Read(stream));
             FReader.IsBackground = true;
@@ -65,8 +68,8 @@ namespace System.IO.Ports
         public void WriteLine(string text)
         {
             byte[] bytes = Latin1.GetBytes(text + "\n");
-            FStream.Write(bytes, 0, bytes.Length);
-            FStream.Flush();
+            FWriteStream.Write(bytes, 0, bytes.Length);
+            FWriteStream.Flush();
         }
 
         public void Close()
@@ -74,6 +77,7 @@ namespace System.IO.Ports
             FileStream stream = FStream;
             FStream = null;
             if (stream != null) stream.Dispose();
+            if (FWriteStream != null) FWriteStream.Dispose();
         }
 
         /// <summary>

@@ -21,20 +21,21 @@ namespace Ralvoro.Tests
     {
         readonly Process socat;
         public readonly string Link = Path.Combine(Path.GetTempPath(), "pty-" + Guid.NewGuid().ToString("N"));
-        public readonly FileStream Board;
+        public readonly FileStream Board, BoardWriter;
 
         public PtyPair()
         {
             socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={Link} pty,raw,echo=0,link={Link}.board") { UseShellExecute = false });
             for (int i = 0; i < 50 && !(File.Exists(Link) && File.Exists(Link + ".board")); i++) Thread.Sleep(100);
-            Board = new FileStream(Link + ".board", FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+            Board = new FileStream(Link + ".board", FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+            BoardWriter = new FileStream(Link + ".board", FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
         }
 
         public void Write(string s)
         {
             var b = Encoding.GetEncoding(28591).GetBytes(s);
-            Board.Write(b, 0, b.Length);
-            Board.Flush();
+            BoardWriter.Write(b, 0, b.Length);
+            BoardWriter.Flush();
         }
 
         readonly byte[] buffer = new byte[4096];
