@@ -27,6 +27,23 @@ namespace Ralvoro.Tests
         }
 
         [Fact]
+        public void BbsValuesDoNotCycleWithinAHundredThousand()
+        {
+            // 0, and starts one off +-1 modulo either prime
+            foreach (uint seed in new uint[] { 0, 64006, 60645, 123456789 })
+            {
+                var rnd = new TSolvatoBbsRandom(seed);
+                uint first = rnd.NextRaw(), second = rnd.NextRaw(), previous = second;
+                for (int i = 2; i < 100000; i++)
+                {
+                    uint value = rnd.NextRaw();
+                    Assert.False(previous == first && value == second, $"seed {seed} repeats after {i - 1} values");
+                    previous = value;
+                }
+            }
+        }
+
+        [Fact]
         public void RandomDiceShowOnlyOneToSix()
         {
             for (int i = 0; i < 300; i++)

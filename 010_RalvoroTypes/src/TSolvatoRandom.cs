@@ -75,15 +75,22 @@ namespace Ralvoro.Random {
 
   /// <summary>
   /// Blum-Blum-Shub: x = x^2 mod M, M = P * Q with P and Q primes = 3 mod 4; one bit a step.
+  /// P = 2 * 32003 + 1, 32003 = 2 * 16001 + 1 and Q = 2 * 30323 + 1, 30323 = 2 * 15161 + 1, all primes:
+  /// from a start that is not 0 or +-1 modulo P or Q the cycle is lcm(32002, 30322) steps long.
+  /// M is under 2^32, so x * x fits in a ulong.
   /// </summary>
   public class TSolvatoBbsRandom : TSolvatoRandomBase {
-    private const ulong P = 30011, Q = 65519, M = P * Q;
+    private const ulong P = 64007, Q = 60647, M = P * Q;
     private ulong FX;
 
     public TSolvatoBbsRandom(uint seed) {
       FX = (seed % (M - 2)) + 2;
-      while (FX % P == 0 || FX % Q == 0) FX++;
+      while (ShortCycle(FX % P, P) || ShortCycle(FX % Q, Q)) FX++;
       FX = FX * FX % M;
+    }
+
+    private static bool ShortCycle(ulong aRest, ulong aPrime) {
+      return aRest <= 1 || aRest == aPrime - 1;
     }
 
     public override uint NextRaw() {
