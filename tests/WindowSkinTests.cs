@@ -28,6 +28,20 @@ namespace Ralvoro.Tests
         }
 
         [Fact]
+        public void UnderMonoAFormsFrameLiesUnderControlsAddedAfterIt()
+        {
+            using (var form = new Form())
+            {
+                var border = new Border();
+                form.Controls.Add(border);
+                var ok = new WindowSkin.Button();
+                form.Controls.Add(ok);
+                form.Show();
+                Assert.True(form.Controls.GetChildIndex(ok) < form.Controls.GetChildIndex(border));
+            }
+        }
+
+        [Fact]
         public void IntegerBoxKeepsValueWithinMinimumAndMaximum()
         {
             var box = new IntegerBox { MinimumValue = 1, MaximumValue = 5 };

@@ -418,13 +418,26 @@ namespace WindowSkin
 		}
 		/// <summary>
 		/// Mono cannot cut the hole out of a child window's Region, so there the frame would cover
-		/// the control it frames; under Mono it is shown on forms only.
+		/// the control it frames; under Mono it is shown on forms only, and lies under every other
+		/// control of its form, also those the form adds after it.
 		/// </summary>
 		protected override void OnParentChanged(EventArgs e)
 		{
 			base.OnParentChanged(e);
 			if (Type.GetType("Mono.Runtime") != null)
+			{
 				Visible = Parent is Form;
+				if (Parent is Form)
+				{
+					SendToBack();
+					Parent.ControlAdded += OnFormControlAdded;
+				}
+			}
+		}
+		private void OnFormControlAdded(object sender, ControlEventArgs e)
+		{
+			if (sender == Parent)
+				SendToBack();
 		}
 		protected override void OnPaint(PaintEventArgs e)
 		{
