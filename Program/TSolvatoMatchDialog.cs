@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using Ralvoro.Types;
 using WindowSkin;
@@ -8,7 +9,9 @@ namespace Ralvoro
 {
     /// <summary>
     /// New match: the players, the match type and length, the rules, the dice, the clocks and the
-    /// Crawford rule. OK starts from MatchParameters.New() and writes the choices over it.
+    /// Crawford rule. OK starts from MatchParameters.New() and writes the choices over it; with no
+    /// SGF file for "From SGF file", or a common dice set guid that doesn't parse, it says so and
+    /// the dialog stays open.
     /// </summary>
     public class TSolvatoMatchDialog : Form
     {
@@ -24,6 +27,7 @@ namespace Ralvoro
         private readonly SelectBox cmbRules = new SelectBox();
         private readonly SelectBox cmbDiceSet = new SelectBox();
         private readonly WindowSkin.TextBox txtDiceFile = new WindowSkin.TextBox();
+        private readonly WindowSkin.TextBox txtDiceGuid = new WindowSkin.TextBox();
         private readonly IntegerBox intMatchTime = new IntegerBox { MinimumValue = 0, MaximumValue = 600 };
         private readonly IntegerBox intMoveTime = new IntegerBox { MinimumValue = 0, MaximumValue = 600 };
         private readonly WindowSkin.CheckBox chkCrawford = new WindowSkin.CheckBox();
@@ -33,7 +37,7 @@ namespace Ralvoro
         {
             FParameters = aParameters;
             Text = "New match";
-            ClientSize = new Size(340, 370);
+            ClientSize = new Size(340, 400);
             StartPosition = FormStartPosition.CenterParent;
             txtWhite.Text = aParameters.White.Name;
             txtBlack.Text = aParameters.Black.Name;
@@ -45,6 +49,8 @@ namespace Ralvoro
             cmbDiceSet.Items.AddRange(new object[] { "Dice on the board", "Generated", "Common dice", "From SGF file" });
             cmbDiceSet.SelectedIndex = Array.IndexOf(DiceSetTypes, aParameters.DiceSet.DiceSetType);
             txtDiceFile.Text = aParameters.DiceSet.Filename;
+            if (aParameters.DiceSet.DiceSetType == TSolvatoDiceSetType.CommonDice && aParameters.DiceSet.Guid != aParameters.MatchGuid)
+                txtDiceGuid.Text = aParameters.DiceSet.Guid.ToString();
             intMatchTime.Value = aParameters.MatchTime;
             intMoveTime.Value = aParameters.MoveTime;
             chkCrawford.Text = "Crawford rule";
@@ -57,10 +63,11 @@ namespace Ralvoro
             Row("Rules", cmbRules);
             Row("Dice", cmbDiceSet);
             Row("Dice SGF file", txtDiceFile);
+            Row("Common dice guid", txtDiceGuid);
             Row("Match time, min", intMatchTime);
             Row("Move time, s", intMoveTime);
             Row("", chkCrawford);
-            WindowSkin.Button ok = new WindowSkin.Button { Text = "OK", DialogResult = DialogResult.OK };
+            WindowSkin.Button ok = new WindowSkin.Button { Text = "OK" };
             ok.Click += (s, e) => Apply();
             ok.SetBounds(70, FRow + 10, 90, 26);
             WindowSkin.Button cancel = new WindowSkin.Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
@@ -82,17 +89,32 @@ namespace Ralvoro
 
         private void Apply()
         {
+            TSolvatoDiceSetType aDiceSetType = DiceSetTypes[Math.Max(cmbDiceSet.SelectedIndex, 0)];
+            Guid aCommonGuid = Guid.Empty;
+            if (aDiceSetType == TSolvatoDiceSetType.FromFile && !File.Exists(txtDiceFile.Text))
+            {
+                WindowSkin.MessageBox.Show("No SGF file \"" + txtDiceFile.Text + "\" to take the dice from.");
+                return;
+            }
+            if (aDiceSetType == TSolvatoDiceSetType.CommonDice && txtDiceGuid.Text.Trim() != "" && !Guid.TryParse(txtDiceGuid.Text.Trim(), out aCommonGuid))
+            {
+                WindowSkin.MessageBox.Show("\"" + txtDiceGuid.Text + "\" is not a match guid.");
+                return;
+            }
             FParameters.New();
             FParameters.White.Name = txtWhite.Text;
             FParameters.Black.Name = txtBlack.Text;
             FParameters.MatchType = MatchTypes[Math.Max(cmbMatchType.SelectedIndex, 0)];
             FParameters.WinCondition = (byte)intWinCondition.Value;
             FParameters.RulesType = Rules[Math.Max(cmbRules.SelectedIndex, 0)];
-            FParameters.DiceSet.DiceSetType = DiceSetTypes[Math.Max(cmbDiceSet.SelectedIndex, 0)];
+            FParameters.DiceSet.DiceSetType = aDiceSetType;
             FParameters.DiceSet.Filename = txtDiceFile.Text;
+            if (aCommonGuid != Guid.Empty)
+                FParameters.DiceSet.Guid = aCommonGuid;
             FParameters.MatchTime = (short)intMatchTime.Value;
             FParameters.MoveTime = (short)intMoveTime.Value;
             FParameters.UseCrawfordRule = chkCrawford.Checked;
+            DialogResult = DialogResult.OK;
         }
     }
 }

@@ -2,7 +2,9 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using Ralvoro.Corel;
+using Ralvoro.DiceSet.FileStore;
 using Ralvoro.Types;
 using WindowSkin;
 using Xunit;
@@ -53,6 +55,61 @@ namespace Ralvoro.Tests
             Assert.Same(corel.Match[0], games[0]);
             Assert.NotNull(corel.Match[0].GameResult);
             Assert.Equal(2, moves.Items.Count);
+        }
+
+        /// <summary>The New match dialog's OK with the dice row at aDice, the SGF file box and the common dice guid box filled in.</summary>
+        static DialogResult DialogOk(TSolvatoMatchParameters aParameters, int aDice, string aFile, string aGuid)
+        {
+            using (var dialog = new TSolvatoMatchDialog(aParameters))
+            {
+                dialog.Show();
+                Field<SelectBox>(dialog, "cmbDiceSet").SelectedIndex = aDice;
+                Field<WindowSkin.TextBox>(dialog, "txtDiceFile").Text = aFile;
+                Field<WindowSkin.TextBox>(dialog, "txtDiceGuid").Text = aGuid;
+                dialog.AcceptButton.PerformClick();
+                return dialog.DialogResult;
+            }
+        }
+
+        [Fact]
+        public void DialogOkWithAMissingDiceFileOrABadGuidSaysSoAndLeavesTheParameters()
+        {
+            var p = new TSolvatoMatchParameters();
+            p.New();
+            Guid before = p.MatchGuid;
+            int messages = 0;
+            using (var closer = new System.Windows.Forms.Timer { Interval = 50 })
+            {
+                closer.Tick += (s, e) =>
+                {
+                    foreach (Form f in new System.Collections.ArrayList(Application.OpenForms))
+                        if (f is WindowSkin.MessageBox) { messages++; f.Close(); }
+                };
+                closer.Start();
+                Assert.NotEqual(DialogResult.OK, DialogOk(p, 3, "", ""));
+                Assert.NotEqual(DialogResult.OK, DialogOk(p, 2, "", "not a guid"));
+            }
+            Assert.Equal(2, messages);
+            Assert.Equal(before, p.MatchGuid);
+            Assert.Equal(TSolvatoDiceSetType.Generate, p.DiceSet.DiceSetType);
+        }
+
+        [Fact]
+        public void CommonDiceGuidGivesTheSecondMatchTheFirstMatchsRolls()
+        {
+            var rolls = new int[2][];
+            Guid first = Guid.Empty;
+            for (int m = 0; m < 2; m++)
+            {
+                var corel = new TSolvatoCorel("");
+                corel.Match.DiceSetManager = TSolvatoDiceSetGameFile.DiceSetManager;
+                Assert.Equal(DialogResult.OK, DialogOk(corel.Match.MatchParameters, 2, "", m == 0 ? "" : first.ToString()));
+                corel.NewMatch();
+                if (m == 0) first = corel.Match.MatchParameters.MatchGuid;
+                new BoardDriver(corel).White(TSolvatoButtons.Ok);
+                rolls[m] = new[] { corel.Match.GetCurrentDiceFromSet(), corel.Match.GetNextDiceFromSet(), corel.Match.GetNextDiceFromSet() };
+            }
+            Assert.Equal(rolls[0], rolls[1]);
         }
 
         [Fact]
