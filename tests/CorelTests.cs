@@ -70,7 +70,7 @@ namespace Ralvoro.Tests
         public void FillMatchList() { Calls += "FillMatchList;"; }
         public void ClearGameList() { Calls += "ClearGameList;"; }
         public void OnDisplayBoardChanged() { }
-        public void OnDatagramRecieved(TSolvatoDatagram dg) { }
+        public void OnDatagramRecieved(TSolvatoDatagram dg) { Calls += "Datagram;"; }
         public void Show() { }
         public bool ShowModal() { return true; }
         public void UpdateTimers() { }
@@ -272,6 +272,7 @@ namespace Ralvoro.Tests
             Assert.Equal(b.Corel.Match.CurrentGame[0].ToString(), back.Match.CurrentGame[0].ToString());
             Assert.Equal(1, back.Match.MatchParameters.White.Points);
             Assert.Equal('C', back.BoardAutomat.Board.ShortPositionString[21]);
+            new TSolvatoBoard(new TSolvatoStateList()).Serialize(new BinaryWriter(new MemoryStream()));
         }
 
         [Fact]
@@ -287,6 +288,44 @@ namespace Ralvoro.Tests
             Assert.Equal("01:B(2,4) 8/4;6/4", back.Match.CurrentGame[0].ToString());
             Assert.Contains("ClearGameList", window.Calls);
             Assert.False(back.RestoreMatch(Guid.NewGuid().ToString()));
+        }
+
+        [Fact]
+        public void AClosedModalWindowGetsNoMoreDatagrams()
+        {
+            var b = NewMatch(3);
+            var window = new RecordingWindow();
+            b.Corel.MainWindow = window;
+            b.Corel.ShowModalMainWindow();
+            window.Calls = "";
+            b.White(TSolvatoButtons.Ok);
+            Assert.Equal(1, b.Corel.Match.GameCount);
+            Assert.Equal("", window.Calls);
+        }
+
+        [Fact]
+        public void WithdrawnBeaverAsksTheBeaveringPlayerAgain()
+        {
+            var b = OpeningPlayed(3);
+            var board = b.Corel.BoardAutomat.Board;
+            b.Corel.Match.MatchParameters.MatchType = TSolvatoMatchWinType.MoneyGame;
+            b.White(TSolvatoButtons.Double);
+            b.White(TSolvatoButtons.Ok);
+            b.Black(TSolvatoButtons.Beaver);
+            Assert.Equal(TSolvatoGameState.SOLVATO_WAIT_FOR_BEAVER_EVAL, board.GameState);
+            b.White(TSolvatoButtons.Clear);
+            Assert.Equal(TSolvatoGameState.SOLVATO_ASK_FOR_BEAVER, board.GameState);
+            Assert.Equal(TSolvatoPlayerColor.Black, board.ActivePlayerId);
+            Assert.Equal(2, board.RateDie.RateLevel);
+        }
+
+        [Fact]
+        public void AClonedMoveKeepsTheDieOfEachReorderedSlot()
+        {
+            var move = new TSolvatoMove(3, 5, TSolvatoPlayerColor.Black);
+            Assert.True(move.AddMovement(10, 13, false));
+            Assert.True(move.AddMovement(4, 9, false));
+            Assert.True(move.Equal(move.Clone()));
         }
 
         [Fact]

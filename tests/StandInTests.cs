@@ -70,12 +70,14 @@ namespace Ralvoro.Tests
                 var got = new List<TSolvatoDatagram>();
                 var manager = new TSolvatoComManager();
                 manager.OnReceiveDatagram += dg => { lock (got) got.Add(dg); };
+                manager.PortName = pty.Link + ".missing";
+                Assert.False(manager.Connect());
                 manager.PortName = pty.Link;
                 Assert.True(manager.Connect());
                 string start = BoardDriver.PM(BoardDriver.Start(), TSolvatoButtons.Ok, TSolvatoButtons.None).ToString();
                 string idle = BoardDriver.PM(BoardDriver.Start(), TSolvatoButtons.None, TSolvatoButtons.None).ToString();
                 string roll = BoardDriver.PM(BoardDriver.Start(), TSolvatoButtons.None, TSolvatoButtons.Die3).ToString();
-                string stream = "noise" + start + idle + roll;
+                string stream = "\x03noise" + start + idle + roll;
                 pty.Write(stream.Substring(0, 20));
                 Thread.Sleep(300);
                 pty.Write(stream.Substring(20));
@@ -105,6 +107,8 @@ namespace Ralvoro.Tests
                     corel.Match.MatchParameters.New();
                     corel.Match.MatchParameters.DiceSet.DiceSetType = TSolvatoDiceSetType.Manual;
                     corel.NewMatch();
+                    var posted = new List<TSolvatoDatagram>();
+                    corel.OnDatagramPost += dg => posted.Add(dg);
                     corel.StartListenCom(pty.Link);
                     Assert.True(corel.IsListeningPort);
                     pty.ReadAvailable();
@@ -115,6 +119,8 @@ namespace Ralvoro.Tests
                     Assert.Contains("\x02LED", answer);
                     Assert.Contains("\x02P2D1", answer);
                     Assert.Contains("\x02P1D2", answer);
+                    var rows = posted.OfType<TSolvatoDatagramDISP>().Select(d => d.PlayerId * 10 + d.DisplayId).Distinct();
+                    Assert.Equal(2, rows.Count());
                 }
             }
             finally { Environment.CurrentDirectory = old; }

@@ -770,13 +770,15 @@ namespace Ralvoro.Corel
                             break;
                     }
                     break;
-                // The doubler answers the beaver. UNLOAD withdraws the beaver and asks again.
+                // The doubler answers the beaver. UNLOAD withdraws the beaver and asks the
+                // beavering player again.
                 // ACCEPT plays on. PASS ends the game for the beavering player.
                 case TSolvatoGameState.SOLVATO_WAIT_FOR_BEAVER_EVAL:
                     if (FBoard.ActivePlayerId != aPlayerId) return false;
                     switch (msg)
                     {
                         case TSolvatoMessages.SOLVATO_UNLOAD:
+                            ChangeCurrentPlayer();
                             FBoard.GameState = TSolvatoGameState.SOLVATO_ASK_FOR_BEAVER;
                             FBoard.RateDie.ResetBeaver();
                             FBoard.CurrentSound = TSolvatoSound.bzmsndCancel;

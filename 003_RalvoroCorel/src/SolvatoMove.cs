@@ -342,7 +342,7 @@ namespace Ralvoro.Corel
                     separator = ' ';
                 }
             }
-            return String.Format("{0}{1}: {2}", Die1, Die2, s);
+            return String.Format("{0}{1}:{2}", Die1, Die2, s);
         }
 
         /// <summary>

@@ -80,11 +80,12 @@ namespace Ralvoro.Corel
             ledDG.L1 = (ushort)FBoard.PlayerBlack.HighlightedMask;
             ledDG.L2 = (ushort)FBoard.PlayerWhite.HighlightedMask;
 
-            // Lamps go first, then the white display text and then the black one.
+            // Lamps go first, then the white display text and then the black one, each player in
+            // its own packet.
             FDeviceManager.PostDatagram(ledDG);
 
             DeviceTextOut(FBoard.PlayerWhite.PlayerId, FBoard.PlayerWhite.DisplayText, dispDG);
-            DeviceTextOut(FBoard.PlayerBlack.PlayerId, FBoard.PlayerBlack.DisplayText, dispDG);
+            DeviceTextOut(FBoard.PlayerBlack.PlayerId, FBoard.PlayerBlack.DisplayText, new TSolvatoDatagramDISP());
         }
 
         public override void DrawRateDie(TSolvatoPlayerColor anOwner, TSolvatoPlayerColor aLastOwner, int aRate)

@@ -99,8 +99,7 @@ namespace Ralvoro.Corel
 					else
 						FEnabledButtons.Set(TSolvatoButtons.Ok);
 					// This text holds unfilled placeholders; DisplayText fills them with the
-					// chosen dice for the wrong play state only, so the not-use state shows it as
-					// stored.
+					// chosen dice in both states.
 					FDisplayText = "({0}:{1})-Make Move and Press Ok";
 					break;
 				case TSolvatoPlayerState.SolvatoPlStWaitDoubleMove:
@@ -370,6 +369,7 @@ namespace Ralvoro.Corel
 					case TSolvatoPlayerState.SolvatoPlStWaitMove :
 						return String.Format("Wait for other player move", Pips);
 					case TSolvatoPlayerState.SolvatoPlStWrongPlay:
+					case TSolvatoPlayerState.SolvatoPlStWrongPlayNotUse:
 						byte d1, d2;
 						GetDice(out d1, out d2);
 						return String.Format("({0}:{1})-Make Move and Press Ok", d1, d2);

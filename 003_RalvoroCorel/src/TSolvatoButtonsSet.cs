@@ -248,8 +248,6 @@ namespace Ralvoro.Corel
 		public void Reset()
 		{
 			FCurrentPos = 0;
-			// Reset already moves to the first set bit, so MoveNext after Reset skips it.
-			FindNext();
 		}
 		#endregion
 
@@ -259,9 +257,10 @@ namespace Ralvoro.Corel
 		/// </summary>
 		public IEnumerator GetEnumerator()
 		{
-			// The set is its own enumerator, so two enumerations cannot run at once and each one
-			// shares FCurrentPos.
-			return this;
+			// Each enumeration walks its own copy of the set, so enumerations do not share a cursor.
+			TSolvatoButtonsSet aCopy = new TSolvatoButtonsSet();
+			aCopy.FSet = FSet;
+			return aCopy;
 		}
 		#endregion
 		#endregion

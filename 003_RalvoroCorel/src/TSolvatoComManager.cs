@@ -28,15 +28,15 @@ namespace Ralvoro.Corel
         }
 
 		/// <summary>
-		/// A frame runs from STX (0x02) to the first ETX (0x03), both included; text before the STX
-		/// is dropped. Fails when the first ETX comes before the STX or no full frame exists, and
-		/// the buffer then stays as it is.
+		/// A frame runs from STX (0x02) to the first ETX (0x03) after it, both included; text before
+		/// the STX, a stray ETX included, is dropped. Fails when no full frame exists, and the
+		/// buffer then stays as it is.
 		/// </summary>
 		private bool ExtractDatagram(ref string aSource,out string aDest)
 		{
 			int start_pos,end_pos;
 			start_pos	= aSource.IndexOf('\u0002');
-			end_pos		= aSource.IndexOf('\u0003');
+			end_pos		= aSource.IndexOf('\u0003', start_pos + 1);
 			if (start_pos >= 0 && end_pos > start_pos)
 			{
 				aDest		= aSource.Substring(start_pos, end_pos - start_pos + 1);
@@ -122,7 +122,14 @@ namespace Ralvoro.Corel
         {
             if (FSerialPort.IsOpen==false)
             {
-                FSerialPort.Open();
+                // A busy, missing or refused port leaves it closed, and Connect then returns false.
+                try
+                {
+                    FSerialPort.Open();
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 

@@ -688,10 +688,10 @@ namespace Ralvoro.Corel
 
             FBoardAutomat.Board.Clone(FMainWindow.DisplayBoard);
 
-            // The window reference is dropped after the modal display closes. A later Show call
-            // needs a new window.
+            // The window and its datagram subscriptions are dropped after the modal display
+            // closes. A later Show call needs a new window.
             FMainWindow.ShowModal();
-            FMainWindow = null;
+            MainWindow = null;
         }
 
         public void ShowMainWindow()
@@ -739,9 +739,9 @@ namespace Ralvoro.Corel
                 for (int i = 0; i < FMatch.GameCount; i++)
                 {
                     TSolvatoGame aGame = FMatch[i];                    
-                    // A replayed game always sends the non-Crawford opening string, whatever the
-                    // game's Crawford state was.
-                    FNetTranslator.AddMove(FMatch.MatchParameters.MatchGuid, FMatch[i].GameNo, 0, new string[] { ";set[0B0000e0c000Ee000C0E0000b01]" });
+                    // A replayed game sends the same opening string as the live game did, by its
+                    // Crawford state.
+                    FNetTranslator.AddMove(FMatch.MatchParameters.MatchGuid, FMatch[i].GameNo, 0, new string[] { aGame.IsCrawford ? ";set[0B0000e0c000Ee000C0E0000b00]" : ";set[0B0000e0c000Ee000C0E0000b01]" });
                     for (int j = 0; j < aGame.MoveCount; j++)
                     {
                         TSolvatoMoveBase aMv = aGame[j];

@@ -91,12 +91,14 @@ namespace Ralvoro.Corel
             String fn = TSolvatoConst.GetDatagramFileName(aMatchGuidString);
             if (File.Exists(fn))
             {
-                StreamReader sr = new StreamReader(fn);
-                String s;
-                while ((s = sr.ReadLine()) != null)
+                using (StreamReader sr = new StreamReader(fn))
                 {
-                    // Each line of the file is kept as one entry, without parsing.
-                    this.FDatagramList.Add(s);
+                    String s;
+                    while ((s = sr.ReadLine()) != null)
+                    {
+                        // Each line of the file is kept as one entry, without parsing.
+                        this.FDatagramList.Add(s);
+                    }
                 }
             }
             return (FDatagramList.Count);

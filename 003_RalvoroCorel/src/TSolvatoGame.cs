@@ -248,6 +248,8 @@ namespace Ralvoro.Corel
                 byte winType = reader.ReadByte();
                 this.FGameResult = new TSolvatoGameResult((TSolvatoPlayerColor)winner, remainedCheckers, rateLevel, (TSolvatoGameWinType)winType);
             }
+            else
+                this.FGameResult = null;
             int movesCount = reader.ReadInt32();
             moves.Clear();
             for (int m = 0; m < movesCount; m++)

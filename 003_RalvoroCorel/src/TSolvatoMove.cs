@@ -141,8 +141,8 @@ namespace Ralvoro.Corel
 		}
 
 		/// <summary>
-		/// MoveNo is copied, but the board positions and HasAlternativeDice are not; the dice are
-		/// rebuilt from Die1 and Die2.
+		/// MoveNo is copied, but the board positions and HasAlternativeDice are not; each slot keeps
+		/// its die, as OrderMovements left it.
 		/// </summary>
 		public TSolvatoMove Clone()
 		{
@@ -150,6 +150,7 @@ namespace Ralvoro.Corel
 			for (int iD = 0; iD < 4; iD++)
 			{
 				aResult.FMovements[iD]		= new TSolvatoMovement(FMovements[iD]);
+				aResult.FDice[iD]			= FDice[iD];
 			}
             aResult.MoveNo = this.MoveNo;
 			return aResult;

@@ -29,9 +29,9 @@ namespace Ralvoro.Corel
             if (MoveTo > 24)
                 return string.Format("  <{0:D2}> off", 25 - MoveFrom);
             else if (MoveFrom == 0)
-                return string.Format("  <BAR> to <{0:D2}><1>", 25 - MoveTo, (Strike == true) ? "*" : "");
+                return string.Format("  <BAR> to <{0:D2}>{1}", 25 - MoveTo, (Strike == true) ? "*" : "");
             else
-                return string.Format("  <{0:D2}> to <{1:D1}><2>", 25 - MoveFrom, 25 - MoveTo, (Strike == true) ? "*" : "");
+                return string.Format("  <{0:D2}> to <{1:D1}>{2}", 25 - MoveFrom, 25 - MoveTo, (Strike == true) ? "*" : "");
         }
 
         public TSolvatoMovement()

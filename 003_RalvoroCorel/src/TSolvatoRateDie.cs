@@ -112,9 +112,9 @@ namespace Ralvoro.Corel
                 case TSolvatoPlayerColor.SolvatoPlayerWhite: maxRate = this.MaxRateForWhite; break;
                 default: maxRate = 64; break;
             }
-            // && binds tighter than ||, so an owner who is aPlayerId may double even when
-            // RateInTheGame is false; the limit check applies in every case.
-            return (FRateInTheGame && FPlayerOwner == TSolvatoPlayerColor.SolvatoPlayerNone || FPlayerOwner == aPlayerId) && FRateLevel < maxRate;
+            // Only with the cube in the game, by a player who owns it or while nobody does, and
+            // below the limit.
+            return FRateInTheGame && (FPlayerOwner == TSolvatoPlayerColor.SolvatoPlayerNone || FPlayerOwner == aPlayerId) && FRateLevel < maxRate;
         }
 
 		public bool  Equal(TSolvatoRateDie aCopy)
