@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Ralvoro.Corel;
 using Ralvoro.DiceSet.FileStore;
@@ -247,6 +248,9 @@ namespace Ralvoro.Tests
             Assert.Equal(52, b.Corel.Match.GetNextDiceFromSet());
             b.Corel.Match.NextDiceSet();
             Assert.Equal(64, b.Corel.Match.GetCurrentDiceFromSet());
+            var stored = new TSolvatoDiceSetManagerFile(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Ralvoro", "diceset.sav"));
+            stored.Deserialize();
+            Assert.Equal(2, stored.GetDiceSetList().First(s => s.Info.Guid == b.Corel.Match.MatchParameters.DiceSet.Guid).GameCount);
         }
 
         [Fact]

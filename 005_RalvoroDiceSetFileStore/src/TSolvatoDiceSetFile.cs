@@ -45,6 +45,8 @@ namespace Ralvoro.DiceSet.FileStore
         // numbers 4 and 5.
         FDiceSetGames.Add(new TSolvatoDiceSetGameFile(Info.Guid, FDiceSetGames.Count + 1, die.Die2, die.Die1));
       }
+      // Serialize the new games included in the set.
+      TSolvatoDiceSetGameFile.DiceSetManager.Serialize();
       return aDiceSetGame;
     }
 
@@ -53,6 +55,8 @@ namespace Ralvoro.DiceSet.FileStore
       TSolvatoDiceSetGame aDiceSetGame;
       aDiceSetGame = new TSolvatoDiceSetGameFile(Info.Guid, this.FDiceSetGames.Count + 1, aSgfString);
       FDiceSetGames.Add(aDiceSetGame);
+      // Serialize the new game included in the set.
+      TSolvatoDiceSetGameFile.DiceSetManager.Serialize();
       return aDiceSetGame;
     }
 

@@ -31,20 +31,16 @@ namespace Ralvoro.DiceSet.FileStore
     }
 
     /// <summary>
-    /// Builds a game from a given dice pair, then saves all sets so the new game is kept on disk.
+    /// Builds a game from a given dice pair; the set saves all sets once it holds the new game.
     /// </summary>
     public TSolvatoDiceSetGameFile(Guid aDiceSetGuid, int aGameNo, byte aDie1, byte aDie2)
       : base(aDiceSetGuid, aGameNo, aDie1, aDie2)
     {
-      // Serialize the new game included in the new set.
-      TSolvatoDiceSetGameFile.DiceSetManager.Serialize();
     }
 
     public TSolvatoDiceSetGameFile(Guid aDiceSetGuid, int aGameNo, String aStr) 
       : base(aDiceSetGuid, aGameNo, aStr)
     {
-      // Serialize the new game included in the new set.
-      TSolvatoDiceSetGameFile.DiceSetManager.Serialize();
     }
 
     /// <summary>
