@@ -153,7 +153,6 @@ namespace Ralvoro.Tests
                 p.White.Name = "Anna"; p.Black.Name = "Bert";
                 var net = new NetTranslator("http://127.0.0.1:" + port, "club", "secret");
                 net.AddMatch(p);
-                Thread.Sleep(200);
                 net.AddMove(p.MatchGuid, 2, 0, new[] { ";set[g2]" });
                 net.AddMove(p.MatchGuid, 1, 1, new[] { ";B[42ccae]", ";W[double]" }, "01:B(2,4) 8/4;6/4");
                 net.AddMove(p.MatchGuid, 1, 0, new[] { ";set[g1]" });
@@ -173,6 +172,60 @@ namespace Ralvoro.Tests
                 Assert.Equal("(;FF[4])", File.ReadAllText(Path.Combine(dir, p.MatchGuid + ".SGF")));
             }
             finally { proc.Kill(); }
+        }
+
+        /// <summary>
+        /// A server that answers the last-key question, a move and an upload with an error once
+        /// each, then as the upload server does.
+        /// </summary>
+        [Fact]
+        public void RequestsThatFailAreSentAgainOnTheNextPass()
+        {
+            int port = FreePort();
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            var received = new List<string>();
+            var failed = new HashSet<string>();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var context = listener.GetContext();
+                        string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                        string kind = context.Request.Url.AbsolutePath.EndsWith("upload.php") ? "upload" : body.Contains("move_key=00") ? "key" : body.Contains("command=move") ? "move" : "match";
+                        byte[] answer = new byte[0];
+                        if (kind != "match" && failed.Add(kind)) context.Response.StatusCode = 500;
+                        else
+                        {
+                            lock (received) received.Add(kind + " " + body);
+                            answer = Encoding.UTF8.GetBytes(string.Format("<?xml version=\"1.0\"?><RESPONSE><{0} status=\"OK\" value=\"{1}\"/></RESPONSE>", kind == "match" ? "ID" : "LAST_MOVE", kind == "match" ? "1" : "0"));
+                        }
+                        context.Response.OutputStream.Write(answer, 0, answer.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                var p = new TSolvatoMatchParameters();
+                p.New();
+                var net = new NetTranslator("http://127.0.0.1:" + port, "club", "secret");
+                net.AddMatch(p);
+                net.AddMove(p.MatchGuid, 1, 0, new[] { ";set[g1]" });
+                net.AddMatchFile(p.MatchGuid, "SGF", "(;FF[4])");
+                net.Start();
+                Func<string, bool> got = s => { lock (received) return received.Any(r => r.StartsWith(s)); };
+                for (int i = 0; i < 150 && !(got("move") && got("upload")); i++) Thread.Sleep(100);
+                net.Stop();
+                Assert.True(got("key"));
+                Assert.True(got("move command=move&match_id=1&move_str=%3Bset%5Bg1%5D"));
+                Assert.True(got("upload FORMAT[SGF]"));
+            }
+            finally { listener.Stop(); }
         }
     }
     public class ComPortTests

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net;
 using System.IO;
 using System.Text;
@@ -23,6 +24,7 @@ namespace Ralvoro.Inet
 		private string	_last_error = "";
 		private MD5	_md5Hasher = MD5.Create();
 		private Thread	run_thread;
+		private Thread	last_adder;
 		public	bool	suspended = false;
 		
 		private Dictionary<Guid, MatchInfo>	matches = new Dictionary<Guid, MatchInfo>();
@@ -74,9 +76,14 @@ namespace Ralvoro.Inet
 							}
 
 							// Move key 0 asks the server for the last key it confirmed, so sending
-							// resumes after that key.
+							// resumes after that key. Without a readable key the match is registered
+							// and asked again on the next pass.
 							string	last_key = saveMove(match.id, 0, "", "");
-							match.SetLastSavedKey(last_key);
+							int		key;
+							if (Int32.TryParse(last_key, NumberStyles.HexNumber, null, out key))
+								match.SetLastSavedKey(key);
+							else
+								match.id = 0;
 						}
 						else
 						{
@@ -87,27 +94,37 @@ namespace Ralvoro.Inet
 								int move_key = match.GetNextUnsavedKey();
 
 								string	move_rec = mi.move_record;
+								bool	saved = true;
 
 								foreach (string move in mi.moves)
 								{
-									saveMove(match.id, move_key, move, move_rec);
+									// A post with no answer leaves the key unsaved, so the move is
+									// sent again on the next pass.
+									if (saveMove(match.id, move_key, move, move_rec) == "")
+									{
+										saved = false;
+										break;
+									}
 									// The move record is sent with the first move string only;
 									// later strings of the same move send it empty.
 									move_rec = "";
 								}
 
-								match.SetLastSavedKey(move_key);
+								if (saved)
+									match.SetLastSavedKey(move_key);
 							}
 
+							bool	uploaded = true;
 							foreach (string format in match.GetFiles().Keys)
 							{
 								string	file = match.GetFiles()[format];
-								saveFile(match.info.MatchGuid, format, file);
+								uploaded = saveFile(match.info.MatchGuid, format, file) && uploaded;
 							}
 
-							// Files are cleared whether or not the upload succeeded, so each is
-							// sent at most once.
-							match.GetFiles().Clear();
+							// Files are cleared once all of them are uploaded; after a failure they
+							// are sent again on the next pass.
+							if (uploaded)
+								match.GetFiles().Clear();
 						}
 					}
 				}
@@ -234,7 +251,7 @@ namespace Ralvoro.Inet
 			return -1;
 		}
 
-		private void saveFile(Guid guid, string format, string file)
+		private bool saveFile(Guid guid, string format, string file)
 		{
 			string hdr = string.Format("FORMAT[{0}]GUID[{1}]LOGIN[{2}]HASH[{3}]DATA:", format, guid.ToString(), _login, hash(guid.ToString()));
 			StringReader	sr = new StringReader(file);
@@ -246,14 +263,22 @@ namespace Ralvoro.Inet
 			httpRequest.ContentType = "application/x-www-form-urlencoded";
 			httpRequest.ContentLength = buffer.Length;
 
-			Stream stream = httpRequest.GetRequestStream();
-			stream.Write(buffer, 0, buffer.Length);
-			stream.Close();
-
-			using (HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse())
+			try
 			{
-			StreamReader responseStream = new StreamReader(httpResponse.GetResponseStream());
-			responseStream.ReadToEnd();
+				Stream stream = httpRequest.GetRequestStream();
+				stream.Write(buffer, 0, buffer.Length);
+				stream.Close();
+
+				using (HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse())
+				{
+				StreamReader responseStream = new StreamReader(httpResponse.GetResponseStream());
+				responseStream.ReadToEnd();
+				}
+				return true;
+			}
+			catch (WebException)
+			{
+				return false;
 			}
 		}
 
@@ -297,9 +322,12 @@ namespace Ralvoro.Inet
 			match.info = info;
 
 			// The queue is filled on a new short thread, so the caller never waits on the worker's
-			// lock; separate calls may reach the queue in any order.
+			// lock; each adder first waits for the one before it, so the calls reach the queue in
+			// the caller's order.
+			Thread	previous = last_adder;
 			Thread	adder = new Thread(new ThreadStart( () => 
 			{
+				if (previous != null) previous.Join();
 				lock(matches)
 				{
 					matches.Add(match.info.MatchGuid, match);
@@ -309,13 +337,16 @@ namespace Ralvoro.Inet
 			}));
 
 			adder.Start();
+			last_adder = adder;
 		}
 
 		public void AddMove(Guid guid, int game_no, int move_no, string[] move_str, string move_record = "")
 		{
+			Thread previous = last_adder;
 			Thread adder = new Thread(new ThreadStart(() =>
 			{
 				MatchInfo	match;
+				if (previous != null) previous.Join();
 				lock(matches)
 				{
 
@@ -329,13 +360,16 @@ namespace Ralvoro.Inet
 			}));
 
 			adder.Start();
+			last_adder = adder;
 		}
 
 		public void AddMatchFile(Guid guid, string format, string file)
 		{
+			Thread previous = last_adder;
 			Thread adder = new Thread(new ThreadStart(() =>
 			{
 				MatchInfo	match;
+				if (previous != null) previous.Join();
 				lock(matches)
 				{
 					if (matches.ContainsKey(guid))
@@ -348,6 +382,7 @@ namespace Ralvoro.Inet
 			}));
 
 			adder.Start();
+			last_adder = adder;
 		}
 
 		public string GetLastError()
