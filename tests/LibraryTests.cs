@@ -166,6 +166,9 @@ namespace Ralvoro.Tests
             TSolvatoStringUtils.BreakString("hello wonderful world", out string a, out string b, 16);
             Assert.Equal("hello wonderful", a);
             Assert.Equal("world", b);
+            TSolvatoStringUtils.BreakString("hello wonderful", out a, out b, 8);
+            Assert.Equal("hello", a);
+            Assert.Equal("wonderful", b);
         }
     }
 

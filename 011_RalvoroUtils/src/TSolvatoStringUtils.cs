@@ -147,19 +147,19 @@ namespace Ralvoro.Utils
             return new DateTime(year, month, day, hour, minute, second);
         }
 
-        // Breaks aSource after 16 characters, moving the split back to the
+        // Breaks aSource after MaxLength characters, moving the split back to the
         // last space when a word would otherwise be cut
         public static void BreakString(string aSource, out string aDest1, out string aDest2, int MaxLength)
         {
-            if (aSource.Length <= 16)
+            if (aSource.Length <= MaxLength)
             {
                 aDest1 = aSource;
                 aDest2 = "";
             }
             else
             {
-                aDest1 = aSource.Substring(0, 16);
-                aDest2 = aSource.Substring(16);
+                aDest1 = aSource.Substring(0, MaxLength);
+                aDest2 = aSource.Substring(MaxLength);
 
                 int SpaceIndex = aDest1.LastIndexOf(' ');
                 // The split moves back only when the cut lands inside a word and a space exists
