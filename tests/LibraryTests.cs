@@ -26,6 +26,7 @@ namespace Ralvoro.Tests
             Assert.Equal(250, r.Black.SMP);
             Assert.Equal(110, r.White.SMP);
             Assert.Equal(4, InternationalMatchPoints.GetIMP(140));
+            Assert.Equal(27, VictoryPoints.GetVP30(26, 75));
             Assert.True(r.Black.VP > 15);
             Assert.Equal(30, r.Black.VP + r.White.VP);
         }
