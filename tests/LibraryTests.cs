@@ -82,6 +82,10 @@ namespace Ralvoro.Tests
             Assert.Equal("8/4 6/4", match[0][1]["B"]["MOVE"].Value);
             Assert.Equal("53", match[1][0]["B"]["DICE"].Value);
             Assert.Null(match[0][5]);
+            var spaced = new TSgfMatchParser().Parse("(;FF[4] GM[6] ;B[dice:42] ;W[dice:31])");
+            Assert.Equal(3, spaced[0].MoveCount);
+            Assert.Equal("6", spaced[0][0]["GM"].DefaultValue);
+            Assert.Equal("31", spaced[0][2]["W"]["dice"].Value);
         }
 
         [Fact]

@@ -304,6 +304,10 @@ namespace Ralvoro.FileFormats.Sgf
 						break;
 
 					default :
+						// Whitespace before, after or between attribute names is skipped, so it
+						// never becomes part of a name.
+						if(char.IsWhiteSpace(lChr) && (lState == 3 || lState == 6))
+							break;
 						if(lState == 6)
 						{
 							lStr = ""+lChr;
