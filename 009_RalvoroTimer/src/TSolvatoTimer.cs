@@ -42,13 +42,13 @@ namespace Ralvoro.Timer
                         {
                             // Fires once, on the tick that empties the delay, so listeners learn
                             // the match clock now runs for this player.
-                            if (FOnMatchTimerStarted != null) FOnMatchTimerStarted(TSolvatoPlayerColor.Black);
+                            FOnMatchTimerStarted?.Invoke(TSolvatoPlayerColor.Black);
                         };
                     };
                     // The tick is reported before the time-up check, so listeners see the final
                     // zero reading before OnTimeIsUp.
-                    if (FOnTimer != null) FOnTimer(TSolvatoPlayerColor.Black);
-                    if (FBlackSecondsLeft <= 0) if (FOnTimeIsUp != null) FOnTimeIsUp(TSolvatoPlayerColor.Black);
+                    FOnTimer?.Invoke(TSolvatoPlayerColor.Black);
+                    if (FBlackSecondsLeft <= 0) FOnTimeIsUp?.Invoke(TSolvatoPlayerColor.Black);
                     break;
                 case TSolvatoPlayerColor.White:
                     if (FWhiteMoveSeconds <= 0) FWhiteSecondsLeft--;
@@ -56,10 +56,10 @@ namespace Ralvoro.Timer
                     {
                         FWhiteMoveSeconds--;
                         if (FWhiteMoveSeconds <= 0)
-                            if (FOnMatchTimerStarted != null) FOnMatchTimerStarted(TSolvatoPlayerColor.White);
+                            FOnMatchTimerStarted?.Invoke(TSolvatoPlayerColor.White);
                     };
-                    if (FOnTimer != null) FOnTimer(TSolvatoPlayerColor.White);
-                    if (FWhiteSecondsLeft <= 0) if (FOnTimeIsUp != null) FOnTimeIsUp(TSolvatoPlayerColor.White);
+                    FOnTimer?.Invoke(TSolvatoPlayerColor.White);
+                    if (FWhiteSecondsLeft <= 0) FOnTimeIsUp?.Invoke(TSolvatoPlayerColor.White);
                     break;
             };
             // Stops once either clock reaches zero, since the product is then zero; a negative
