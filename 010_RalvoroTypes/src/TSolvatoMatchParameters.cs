@@ -302,6 +302,7 @@ namespace Ralvoro.Types {
       IdenticalOpenRoll = aCopy.IdenticalOpenRoll;
       MatchOver = aCopy.MatchOver;
       RulesType = aCopy.RulesType;
+      ConfirmCube = aCopy.ConfirmCube;
       Event = aCopy.Event;
       MatchLevel = aCopy.MatchLevel;
       Sponsor = aCopy.Sponsor;
