@@ -52,6 +52,36 @@ namespace Ralvoro.Tests
             box.MaximumValue = 0;
             Assert.Equal(-1, box.MinimumValue);
             Assert.Equal(0, box.Value);
+            box.AllowManualEditing = true;
+            Assert.True(System.ComponentModel.TypeDescriptor.GetProperties(box)["AllowManualEditing"].ShouldSerializeValue(box));
+            Field<WindowSkin.TextBox>(box, "txtInteger").Text = "";
+            Field<IButtonControl>(box, "btnDown").PerformClick();
+            Assert.Equal(-1, box.Value);
+        }
+
+        static T Field<T>(object control, string name)
+        {
+            return (T)control.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(control);
+        }
+
+        class ReleasableButton : WindowSkin.Button
+        {
+            public void Release(MouseButtons button, int x, int y) { OnMouseUp(new MouseEventArgs(button, 1, x, y, 0)); }
+        }
+
+        [Fact]
+        public void AButtonGivesItsFormsResultOnlyForALeftReleaseOverIt()
+        {
+            using (var form = new Form())
+            {
+                var ok = new ReleasableButton { DialogResult = DialogResult.OK, Size = new Size(80, 24) };
+                form.Controls.Add(ok);
+                ok.Release(MouseButtons.Right, 5, 5);
+                ok.Release(MouseButtons.Left, 200, 5);
+                Assert.Equal(DialogResult.None, form.DialogResult);
+                ok.Release(MouseButtons.Left, 5, 5);
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+            }
         }
 
         [Fact]
@@ -67,9 +97,31 @@ namespace Ralvoro.Tests
             Assert.Equal(12 - objects.ViewCount + 1, objects.ViewFrom);
             strings.SelectedIndex = 1;
             Assert.Equal(1, strings.ViewFrom);
+            objects.Clear();
+            objects.Add("again");
+            Assert.Equal(0, objects.SelectedIndex);
+            Assert.Equal(0, objects.ViewFrom);
         }
 
-        class Player { public string Name { get; set; } public int Points { get; set; } }
+        class Player { public string Name { get; set; } public int Points { get; set; } public Player Partner { get; set; } }
+
+        [Fact]
+        public void ObjectListViewKeepsSelectionViewAndCellsRightAsObjectsGo()
+        {
+            var view = new ObjectListView { Size = new Size(300, 200) };
+            view.Columns.Add(new ObjectListViewColumn { Name = "Name", Text = "Name", Width = 100 });
+            view.Columns.Add(new ObjectListViewColumn { Name = "Partner.Name", Text = "Partner", Width = 100 });
+            for (int i = 0; i < 30; i++) view.Add(new Player { Name = "P" + i });
+            view.SelectedIndex = 29;
+            int changes = 0;
+            view.SelectedIndexChanged += (s, e) => changes++;
+            view.RemoveAt(29);
+            Assert.Equal(1, changes);
+            Assert.Contains("P28", view.ToHtmlTableString());
+            view.Clear();
+            view.Add(new Player { Name = "Anna" });
+            Assert.Equal(0, Field<int>(view, "FViewFrom"));
+        }
 
         class ClickableListView : ObjectListView
         {

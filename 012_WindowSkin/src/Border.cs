@@ -456,6 +456,8 @@ namespace WindowSkin
 			}
 			// The bitmap is copied in one call, so the frame appears without flicker.
 			e.Graphics.DrawImage(MyBitmap, new Point(0, 0));
+			gr.Dispose();
+			MyBitmap.Dispose();
 		}
 		/// <summary>
 		/// Mouse down event to resize form or close, minimize, move form.

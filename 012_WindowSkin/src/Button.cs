@@ -199,11 +199,15 @@ namespace WindowSkin
 		/// </summary>
 		private void CreateBitmaps()
 		{
+			// The faces of the previous size are let go first.
+			if(bmpEnabled != null) bmpEnabled.Dispose();
+			if(bmpDown != null) bmpDown.Dispose();
 			// Enabled button
 			bmpEnabled = new Bitmap(this.Width, this.Height);
 			Graphics gr = ControlPainter.DrawButtonUp(bmpEnabled);
 			Rectangle rect = new Rectangle(3, 3, this.Width-6, this.Height-6);
 			this.DrawImage(gr, rect);
+			gr.Dispose();
 			// Disabled button
 			// nothing to do, it's simply a copy
 
@@ -213,6 +217,7 @@ namespace WindowSkin
 			rect = new Rectangle(3, 3, this.Width-6, this.Height-6);
 			rect.Offset(1, 1);
 			this.DrawImage(gr, rect);
+			gr.Dispose();
 		}
 
 		/// <summary>
@@ -270,14 +275,14 @@ namespace WindowSkin
 			{
 				e.Graphics.DrawImageUnscaled(this.bmpEnabled, 0, 0);
 				rect = new Rectangle(4, 4, this.bmpEnabled.Width-6, this.bmpEnabled.Height-6);
-				e.Graphics.DrawString(this.Text, this.Font, new SolidBrush(Palette.DisabledCaptionColor), rect, this.FStringFormat);
+				using(SolidBrush brush = new SolidBrush(Palette.DisabledCaptionColor)) e.Graphics.DrawString(this.Text, this.Font, brush, rect, this.FStringFormat);
 				return;
 			}
 			if(this.IsDown || this.FDown)
 			{
 				e.Graphics.DrawImage(this.bmpDown, 0, 0, this.bmpEnabled.Width, this.bmpEnabled.Height);
 				rect = new Rectangle(4, 4, this.Width-6, this.Height-6);
-				e.Graphics.DrawString(this.Text, this.Font, new SolidBrush(Palette.CaptionColor), rect, this.FStringFormat);
+				using(SolidBrush brush = new SolidBrush(Palette.CaptionColor)) e.Graphics.DrawString(this.Text, this.Font, brush, rect, this.FStringFormat);
 				return;
 			}
 			Rectangle myRect = new Rectangle(3, 3, this.Width-6, this.Height-6);
@@ -285,9 +290,9 @@ namespace WindowSkin
 			e.Graphics.DrawImage(bmpEnabled, 0, 0, bmpEnabled.Width, bmpEnabled.Height);
 			
 			if(this.Focused)
-				e.Graphics.DrawString(this.Text, this.Font, new SolidBrush(Palette.ActiveCaptionColor), myRect, this.FStringFormat);
+				using(SolidBrush brush = new SolidBrush(Palette.ActiveCaptionColor)) e.Graphics.DrawString(this.Text, this.Font, brush, myRect, this.FStringFormat);
 			else
-				e.Graphics.DrawString(this.Text, this.Font, new SolidBrush(Palette.CaptionColor), myRect, this.FStringFormat);
+				using(SolidBrush brush = new SolidBrush(Palette.CaptionColor)) e.Graphics.DrawString(this.Text, this.Font, brush, myRect, this.FStringFormat);
 		}
 
 		/// <summary>
@@ -329,8 +334,9 @@ namespace WindowSkin
 		}
 		
 		/// <summary>
-		/// Keyboard and PerformClick clicks set the result here. A mouse release also sets it in
-		/// OnMouseUp, so a mouse click can assign it twice with the same value.
+		/// Keyboard and PerformClick clicks set the result here. A left-button release over the
+		/// button also sets it in OnMouseUp, so a mouse click can assign it twice with the same
+		/// value.
 		/// </summary>
 		protected override void OnClick(System.EventArgs e)
 		{
@@ -344,7 +350,9 @@ namespace WindowSkin
 		{
 			this.IsDown = false;
 
-			if(this.Parent is Form && this.DialogResult != DialogResult.None)
+			// Only a release that completes a click sets the result: left button, over the button.
+			if(this.Parent is Form && this.DialogResult != DialogResult.None
+				&& e.Button == MouseButtons.Left && this.ClientRectangle.Contains(e.Location))
 				(this.Parent as Form).DialogResult = this.DialogResult;
 			this.Invalidate();
 			base.OnMouseUp (e);
@@ -420,6 +428,8 @@ namespace WindowSkin
 				{
 					components.Dispose();
 				}
+				if(bmpEnabled != null) bmpEnabled.Dispose();
+				if(bmpDown != null) bmpDown.Dispose();
 			}
 			base.Dispose(disposing);
 		}

@@ -78,6 +78,8 @@ namespace WindowSkin {
 			DrawBox(gr);
 			DrawText(gr);
 			e.Graphics.DrawImageUnscaled(bitmap, 0, 0);
+			gr.Dispose();
+			bitmap.Dispose();
 		}
 
 
@@ -123,7 +125,10 @@ namespace WindowSkin {
 
 
 			// With no text, only the box is drawn.
-			if(text == null || text == string.Empty) return;
+			if(text == null || text == string.Empty){
+				sf.Dispose();
+				return;
+			}
 
 			Brush brush = null;
 			if(this.Enabled){
@@ -132,6 +137,8 @@ namespace WindowSkin {
 				brush = new SolidBrush(Palette.DisabledForeColor);
 			}
 			graphics.DrawString(text, f, brush, r, sf);
+			brush.Dispose();
+			sf.Dispose();
 		}
 
 		/// <summary>
@@ -141,9 +148,10 @@ namespace WindowSkin {
 		/// </summary>
 		private void SetAutoSize(){
 			if(!AutoSize) return;
-			Bitmap bitmap = new Bitmap(10, 10);
-			Graphics graphics = Graphics.FromImage(bitmap);
-			SizeF r = graphics.MeasureString(Text, this.Font);
+			SizeF r;
+			using(Bitmap bitmap = new Bitmap(10, 10))
+			using(Graphics graphics = Graphics.FromImage(bitmap))
+				r = graphics.MeasureString(Text, this.Font);
 			r.Height = Math.Max(15, r.Height + 2);
 			r.Width = 13 + r.Width + 6;
 			Size = r.ToSize();

@@ -116,7 +116,7 @@ namespace WindowSkin
 
 			args.Graphics.DrawImage(bp, pt);
 			Rectangle r = args.Bounds;
-			args.Graphics.DrawRectangle(new System.Drawing.Pen(Palette.Colors[5]), r);
+			using(System.Drawing.Pen pen = new System.Drawing.Pen(Palette.Colors[5])) args.Graphics.DrawRectangle(pen, r);
 			// Shifts the text 16 pixels right to clear the check box image.
 			r.Offset(16, 0);
 			r.Width -= 16;

@@ -199,7 +199,8 @@ namespace WindowSkin
 		[Browsable(true)]
 		public int Value
 		{
-			get{ return System.Convert.ToInt32( txtInteger.Text ); }
+			// An emptied text box reads as the minimum.
+			get{ return txtInteger.Text == "" ? MinimumValue : System.Convert.ToInt32( txtInteger.Text ); }
 			set
 			{
 				// The validator runs only for a real change, and its result is still clamped.
@@ -224,7 +225,7 @@ namespace WindowSkin
 			remove{ FValueChanged -= value; }
 		}
 
-		[DefaultValue(true),
+		[DefaultValue(false),
 		Browsable(true),
 		DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		public bool AllowManualEditing

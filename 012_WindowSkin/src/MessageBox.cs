@@ -43,12 +43,14 @@ namespace WindowSkin
 
 		public static DialogResult Show(string messageBoxText, string caption, MessageBoxButtons buttons)
 		{
-			MessageBox msg = new MessageBox();
-			msg.CreateButtons( buttons );
-			msg.Text = caption;
-			msg.lblMessage.Text = messageBoxText;
-			// Returns the DialogResult of the button that closed the modal form.
-			return msg.ShowDialog();
+			using( MessageBox msg = new MessageBox() )
+			{
+				msg.CreateButtons( buttons );
+				msg.Text = caption;
+				msg.lblMessage.Text = messageBoxText;
+				// Returns the DialogResult of the button that closed the modal form.
+				return msg.ShowDialog();
+			}
 		}
 
 		/// <summary>
@@ -179,8 +181,9 @@ namespace WindowSkin
 			int margin = (Width - butlen * Convert.ToInt32(butts[0].Width * 1.3)) / 2;
 			for( int i = 0; i < butlen; ++i )
 			{
-				// Добавляем кнопку к форме
+				// Добавляем кнопку к форме, над рамкой
 				this.Controls.Add(butts[i]);
+				butts[i].BringToFront();
 				// и устанавливаем её положение
 				butts[i].Left = margin;
 				// Fixed row just below the message label, which ends at 18 + 47 = 65.

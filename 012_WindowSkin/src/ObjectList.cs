@@ -155,6 +155,9 @@ namespace WindowSkin {
 
 		public virtual void Clear() {
 			FItems.Clear();
+			// An emptied list has no selection and its view starts at the top again.
+			FSelectedIndex = -1;
+			FViewFrom = 0;
 			UpdateScrollBar();
 			this.Invalidate();
 		}
@@ -290,8 +293,8 @@ namespace WindowSkin {
 		#region Drawing functions
 
 		private void DrawStringList(){
-            Graphics gr = Graphics.FromHwnd(this.Handle);
-			DrawStringList(gr);
+            using (Graphics gr = Graphics.FromHwnd(this.Handle))
+				DrawStringList(gr);
 		}
 
 		protected virtual void DrawItemText(ObjectListItemArgs args){
@@ -307,9 +310,10 @@ namespace WindowSkin {
 			// Rows outside the visible window are not drawn.
 			if(index < ViewFrom || index > ViewFrom + ViewCount) return;
 			Rectangle bounds = new Rectangle(Margins.Left, Margins.Top, 
-				Width - Margins.Left - Margins.Right, FItemHeight);
+				Width - Margins.Left - Margins.Width, FItemHeight);
 			bounds.Offset(0, ItemHeight * (index - ViewFrom));
-			DrawItem(Graphics.FromHwnd(this.Handle), index, bounds);
+			using (Graphics gr = Graphics.FromHwnd(this.Handle))
+				DrawItem(gr, index, bounds);
 		}
 		protected void DrawItem(Graphics gr, int index, Rectangle rect){
 			Brush back;
@@ -332,16 +336,20 @@ namespace WindowSkin {
 			} else {
 			    DrawItemText(args);
 			}
+			back.Dispose();
+			text.Dispose();
+			args.StringFormat.Dispose();
 		}
 
 		private void DrawStringList(Graphics graphic){
 			Bitmap bitmap = new Bitmap(Width, Height);
+			Graphics gr = Graphics.FromImage(bitmap);
 			try{
-				Graphics gr = Graphics.FromImage(bitmap);
 				Rectangle rect = new Rectangle(Margins.Left, Margins.Top,
 					Width - Margins.Left - Margins.Width, FItemHeight);
 
-				gr.FillRectangle(new SolidBrush(Palette.TextBackColor), ClientRectangle);
+				using (SolidBrush back = new SolidBrush(Palette.TextBackColor))
+					gr.FillRectangle(back, ClientRectangle);
 				for(int index = ViewFrom; index < Count; index++){
 					// Drawing stops once a row would start below the bottom margin. The finally
 					// block still copies whatever was drawn.
@@ -352,6 +360,8 @@ namespace WindowSkin {
 
 			} finally {
 				graphic.DrawImage(bitmap, 0, 0, Width, Height);
+				gr.Dispose();
+				bitmap.Dispose();
 			}
 		}
 

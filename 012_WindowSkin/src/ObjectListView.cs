@@ -39,7 +39,7 @@ namespace WindowSkin
 	}
 
 	[Designer(typeof(ObjectListViewDesigner))]
-	[DefaultEvent("OnGetCellString")]
+	[DefaultEvent("GetCellString")]
 	public class ObjectListView : UserControl
 	{
 		private class ColumnComparer : IComparer
@@ -160,23 +160,24 @@ namespace WindowSkin
 
 		public void Clear()
 		{
-			// The event fires even when the list was already empty.
+			// The event fires even when the list was already empty. The view starts at the top again.
 			Objects.Clear();
+			FViewFrom = 0;
 			if(OnSelectedIndexChanged != null)
 				OnSelectedIndexChanged(this,EventArgs.Empty);
 			this.Invalidate();
 		}
 
 		/// <summary>
-		/// The event fires only when the removed index equals the selection, which the getter then
-		/// clamps to the new count. Out-of-range indexes are ignored.
+		/// The event fires only when the removed index equals the selection, compared before the
+		/// getter clamps it to the new count. Out-of-range indexes are ignored.
 		/// </summary>
 		public void RemoveAt(int index)
 		{
 			if(index >= 0 && index < Objects.Count)
 			{
 				Objects.RemoveAt(index);
-				if(OnSelectedIndexChanged != null && index == SelectedIndex)
+				if(OnSelectedIndexChanged != null && index == FSelectedIndex)
 					OnSelectedIndexChanged(this,EventArgs.Empty);
 				this.Invalidate();
 			}
@@ -188,8 +189,8 @@ namespace WindowSkin
 		}
 
 		/// <summary>
-		/// Only visible columns are written. A column whose TextAlignment matches none of the three
-		/// cases gets no align attribute.
+		/// Only visible columns are written, their titles and texts HTML-encoded. A column whose
+		/// TextAlignment matches none of the three cases gets no align attribute.
 		/// </summary>
 		public string ToHtmlTableString()
 		{
@@ -199,7 +200,7 @@ namespace WindowSkin
 			{
 				if(Columns[i].Visible)
 					sb.AppendFormat("<th width='{0}'>{1}</th>",
-						Columns[i].Width,Columns[i].Text);
+						Columns[i].Width,System.Net.WebUtility.HtmlEncode(Columns[i].Text));
 			}
 			sb.Append("</tr>");
 			for(int r = 0;r < Objects.Count;r++)
@@ -215,7 +216,7 @@ namespace WindowSkin
 						case StringAlignment.Far: aligm = "align = 'right'";break;
 					}
 					if(Columns[c].Visible)
-						sb.AppendFormat("<td {0}>{1}</td>" + Environment.NewLine,aligm,GetCellText(r,c));
+						sb.AppendFormat("<td {0}>{1}</td>" + Environment.NewLine,aligm,System.Net.WebUtility.HtmlEncode(GetCellText(r,c)));
 				}
 				sb.Append("</tr>" + Environment.NewLine);
 			}
@@ -640,7 +641,8 @@ namespace WindowSkin
 			// copied in one step.
 			Bitmap b = new Bitmap(clientRect.Width, this.ClientRectangle.Height);
 			Graphics gr = Graphics.FromImage(b);
-			gr.FillRectangle(new SolidBrush(this.BackColor),this.ClientRectangle);
+			using(SolidBrush back = new SolidBrush(this.BackColor))
+				gr.FillRectangle(back,this.ClientRectangle);
 			DrawColumnHeaders(gr);
 			{
 				Point drawLocation = LeftTop;
@@ -677,10 +679,13 @@ namespace WindowSkin
 								cellArgs.BackColor = BackColor;
 							}
 							cellArgs.Font = Font;
-							Pen p = new Pen(Palette.Colors[8]);
-							p.DashStyle = DashStyle.Dot;
-							gr.FillRectangle(new SolidBrush(cellArgs.BackColor),rect);
-							gr.DrawRectangle(p,rect);
+							using(Pen p = new Pen(Palette.Colors[8]))
+							using(SolidBrush cellBack = new SolidBrush(cellArgs.BackColor))
+							{
+								p.DashStyle = LinesStyle;
+								gr.FillRectangle(cellBack,rect);
+								gr.DrawRectangle(p,rect);
+							}
 							// A DrawCell handler replaces default text drawing completely; the
 							// background and grid lines are already drawn.
 							if(this.OnDrawCell != null)
@@ -695,6 +700,8 @@ namespace WindowSkin
 				}
 				e.Graphics.DrawImageUnscaledAndClipped(b,this.ClientRectangle);
 			}
+			gr.Dispose();
+			b.Dispose();
 		}
 
 		#region Scroll bar
@@ -768,7 +775,7 @@ namespace WindowSkin
 
 		/// <summary>
 		/// Name may be a dotted path such as "A.B", resolved one property per level. A missing
-		/// final property gives null.
+		/// property or a null value on the way gives null.
 		/// </summary>
 		static object GetObject(object obj,string name)
 		{
@@ -779,7 +786,8 @@ namespace WindowSkin
 				string propName2 = name.Substring(index + 1);
 				PropertyDescriptorCollection props = TypeDescriptor.GetProperties(obj.GetType());
 				PropertyDescriptor prop = props[propName];
-				return GetObject(prop.GetValue(obj), propName2);
+				object value = prop == null ? null : prop.GetValue(obj);
+				return value == null ? null : GetObject(value, propName2);
 			}
 			else
 			{

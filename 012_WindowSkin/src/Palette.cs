@@ -47,8 +47,8 @@ namespace WindowSkin
 			int i;
 			for(i=0;i<colorsCount;i++)
 			{
-				// A new brush is created for each swatch and is not disposed here.
-				gr.FillRectangle(new SolidBrush(Colors[i]),colorRect);
+				using(SolidBrush brush = new SolidBrush(Colors[i]))
+					gr.FillRectangle(brush,colorRect);
 				colorRect.Offset(colorWidth,0);
 			}
 		}

@@ -56,6 +56,9 @@ namespace WindowSkin
                         colors.Add(currentColor);
                     }
                 }                                
+                // The file is let go as soon as its row is read.
+                gr.Dispose();
+                bigloader.Dispose();
             }
             catch (Exception)
             {

@@ -22,7 +22,8 @@ namespace WindowSkin
 			UpDown = 1
 		}
 
-		private static Color[] Colors = Palette.Colors;
+		// Read on each use, so a change of Palette.CurrentSkin shows at the next paint.
+		private static Color[] Colors { get { return Palette.Colors; } }
 
 		/// <summary> 
 		/// Required designer variable.

@@ -319,6 +319,9 @@ namespace WindowSkin{
 				{
 					components.Dispose();
 				}
+				foreach(IDisposable drawingObject in new IDisposable[]{ caption_brush, selected_text_brush, selected_line_brush,
+					line_brush, border_pen, selected_border_pen, sf, caption_font, caption_font_bold, line_font, line_font_bold })
+					drawingObject.Dispose();
 			}
 			base.Dispose( disposing );
 		}

@@ -227,9 +227,10 @@ namespace WindowSkin
         private void DrawStringList()
         {
             // This paints straight onto the window at once, outside the normal paint cycle.
-            Graphics gr = Graphics.FromHwnd(Handle);
-
-            DrawStringList(gr);
+            using (Graphics gr = Graphics.FromHwnd(Handle))
+            {
+                DrawStringList(gr);
+            }
         }
 
         /// <summary>
@@ -241,16 +242,18 @@ namespace WindowSkin
             // Everything is drawn into an off-screen bitmap first, then copied to the target in a
             // single DrawImage.
             Bitmap picture = new Bitmap(this.Width, this.Height);
+            // Create a graphics object from the image.
+            Graphics gr = Graphics.FromImage(picture);
+            SolidBrush foreBrush = new SolidBrush(Palette.ForeColor);
+            SolidBrush backBrush = new SolidBrush(Palette.TextBackColor);
+            StringFormat format = new StringFormat();
             
             try
             {
-                // Create a graphics object from the image.
-                Graphics gr = Graphics.FromImage(picture);
                 Rectangle rect = new Rectangle(7, 7, this.Width - 14, FItemHeight);
                 // Draw a background for the control
-                gr.FillRectangle(new SolidBrush(Palette.TextBackColor), this.ClientRectangle);
+                gr.FillRectangle(backBrush, this.ClientRectangle);
 
-                StringFormat format = new StringFormat();
                 format.Alignment = StringAlignment.Near;
                 format.LineAlignment = StringAlignment.Center;
 
@@ -266,12 +269,12 @@ namespace WindowSkin
                     if (i == FSelectedIndex)
                     {
                         // The selected row is drawn with inverted colours.
-                        gr.FillRectangle(new SolidBrush(Palette.ForeColor), rect);
-                        gr.DrawString(FItems[i], Font, new SolidBrush(Palette.TextBackColor), rect, format);
+                        gr.FillRectangle(foreBrush, rect);
+                        gr.DrawString(FItems[i], Font, backBrush, rect, format);
                     }
                     else
                     {
-                        gr.DrawString(FItems[i], Font, new SolidBrush(Palette.ForeColor), rect, format);
+                        gr.DrawString(FItems[i], Font, foreBrush, rect, format);
                     }
 
                     rect.Offset(0,FItemHeight);
@@ -283,6 +286,11 @@ namespace WindowSkin
                 // Because this is in finally, the image is still copied after the early return in
                 // the loop.
                 graphic.DrawImage(picture, 0, 0, this.Width, this.Height);
+                gr.Dispose();
+                picture.Dispose();
+                foreBrush.Dispose();
+                backBrush.Dispose();
+                format.Dispose();
             }
         }
 

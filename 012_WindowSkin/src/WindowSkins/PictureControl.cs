@@ -86,10 +86,13 @@ namespace WindowSkins
 			Bitmap bitmap = new Bitmap(Width, Height);
 			Graphics graphics = Graphics.FromImage(bitmap);
 			
-			graphics.FillRectangle(new SolidBrush(BackColor), 0, 0, Width, Height);
+			using(SolidBrush back = new SolidBrush(BackColor))
+				graphics.FillRectangle(back, 0, 0, Width, Height);
 			// Draws the scrolled source region at the 7-pixel inset inside the border.
 			graphics.DrawImage(FPicture, 7, 7, clipRect, GraphicsUnit.Pixel);
 			e.Graphics.DrawImage(bitmap, ClipRect.Location);
+			graphics.Dispose();
+			bitmap.Dispose();
 		}
 
 		protected override void OnMouseWheel(MouseEventArgs e)
