@@ -66,7 +66,11 @@ namespace Ralvoro.Tests
 
         class ReleasableButton : WindowSkin.Button
         {
-            public void Release(MouseButtons button, int x, int y) { OnMouseUp(new MouseEventArgs(button, 1, x, y, 0)); }
+            public void Release(MouseButtons button, int x, int y)
+            {
+                if (ClientRectangle.Contains(x, y)) OnClick(new MouseEventArgs(button, 1, x, y, 0));
+                OnMouseUp(new MouseEventArgs(button, 1, x, y, 0));
+            }
         }
 
         [Fact]

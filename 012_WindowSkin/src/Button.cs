@@ -334,15 +334,17 @@ namespace WindowSkin
 		}
 		
 		/// <summary>
-		/// Keyboard and PerformClick clicks set the result here. A left-button release over the
-		/// button also sets it in OnMouseUp, so a mouse click can assign it twice with the same
-		/// value.
+		/// Keyboard, PerformClick and left-button clicks set the result here. A left-button release
+		/// over the button also sets it in OnMouseUp, so a mouse click can assign it twice with the
+		/// same value.
 		/// </summary>
 		protected override void OnClick(System.EventArgs e)
 		{
 			base.OnClick (e);
 
-			if(this.DialogResult != DialogResult.None && this.Parent is Form)
+			MouseEventArgs mouse = e as MouseEventArgs;
+			if(this.DialogResult != DialogResult.None && this.Parent is Form
+				&& (mouse == null || mouse.Button == MouseButtons.Left))
 				(this.Parent as Form).DialogResult = this.DialogResult;
 		}
 
