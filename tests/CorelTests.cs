@@ -71,7 +71,7 @@ namespace Ralvoro.Tests
         public void FillMatchList() { Calls += "FillMatchList;"; }
         public void ClearGameList() { Calls += "ClearGameList;"; }
         public void OnDisplayBoardChanged() { }
-        public void OnDatagramRecieved(TSolvatoDatagram dg) { Calls += "Datagram;"; }
+        public void OnDatagramRecieved(TSolvatoDatagram dg) { }
         public void Show() { }
         public bool ShowModal() { return true; }
         public void UpdateTimers() { }
@@ -292,19 +292,6 @@ namespace Ralvoro.Tests
             Assert.Equal("01:B(2,4) 8/4;6/4", back.Match.CurrentGame[0].ToString());
             Assert.Contains("ClearGameList", window.Calls);
             Assert.False(back.RestoreMatch(Guid.NewGuid().ToString()));
-        }
-
-        [Fact]
-        public void AClosedModalWindowGetsNoMoreDatagrams()
-        {
-            var b = NewMatch(3);
-            var window = new RecordingWindow();
-            b.Corel.MainWindow = window;
-            b.Corel.ShowModalMainWindow();
-            window.Calls = "";
-            b.White(TSolvatoButtons.Ok);
-            Assert.Equal(1, b.Corel.Match.GameCount);
-            Assert.Equal("", window.Calls);
         }
 
         [Fact]

@@ -289,7 +289,7 @@ namespace Ralvoro.Inet
 			parameters += "&match_id=" + match_id;
 			parameters += "&move_str=" + escape(move_str);
 			parameters += "&move_rec=" + escape(move_rec);
-			// Sent as lowercase hex, which the string overload of SetLastSavedKey parses back.
+			// Sent as lowercase hex, which the worker parses back from the server's answer.
 			parameters += "&move_key=" + String.Format("{0:x2}", move_key);
 			parameters += "&login=" + escape(_login);
 			parameters += "&hash=" + hash(move_str);
