@@ -46,9 +46,16 @@ namespace Ralvoro.Inet
 				return null;
 		}
 
-		public void SetLastSavedKey(string key)
+		/// <summary>
+		/// False, with the key left as it was, when the text is not a hex number.
+		/// </summary>
+		public bool SetLastSavedKey(string key)
 		{
-			SetLastSavedKey(Int32.Parse(key, NumberStyles.HexNumber));
+			int value;
+			if (!Int32.TryParse(key, NumberStyles.HexNumber, null, out value))
+				return false;
+			SetLastSavedKey(value);
+			return true;
 		}
 
 		public void SetLastSavedKey(int key)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Net;
 using System.IO;
 using System.Text;
@@ -79,10 +78,7 @@ namespace Ralvoro.Inet
 							// resumes after that key. Without a readable key the match is registered
 							// and asked again on the next pass.
 							string	last_key = saveMove(match.id, 0, "", "");
-							int		key;
-							if (Int32.TryParse(last_key, NumberStyles.HexNumber, null, out key))
-								match.SetLastSavedKey(key);
-							else
+							if (!match.SetLastSavedKey(last_key))
 								match.id = 0;
 						}
 						else
@@ -289,7 +285,7 @@ namespace Ralvoro.Inet
 			parameters += "&match_id=" + match_id;
 			parameters += "&move_str=" + escape(move_str);
 			parameters += "&move_rec=" + escape(move_rec);
-			// Sent as lowercase hex, which the worker parses back from the server's answer.
+			// Sent as lowercase hex, which the string overload of SetLastSavedKey parses back.
 			parameters += "&move_key=" + String.Format("{0:x2}", move_key);
 			parameters += "&login=" + escape(_login);
 			parameters += "&hash=" + hash(move_str);
