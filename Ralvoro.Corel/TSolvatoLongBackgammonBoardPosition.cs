@@ -23,7 +23,7 @@ namespace Ralvoro.Corel
             {
                 if (aPos == 0)
                 {
-                    return 0x19;
+                    return 25;
                 }
                 if (aPos < 13)
                 {
@@ -61,7 +61,7 @@ namespace Ralvoro.Corel
         public bool ApplayMovement(int aMoveFrom, int aMoveTo, TSolvatoPlayerColor aPlayerId)
         {
             this[aMoveFrom, aPlayerId].Count--;
-            if (aMoveTo < 0x19)
+            if (aMoveTo < 25)
             {
                 if ((this[aMoveTo, aPlayerId].Color == TSolvatoPlayerColor.dsNone) || (this[aMoveTo, aPlayerId].Color == this[aMoveFrom, aPlayerId].Color))
                 {
@@ -82,7 +82,7 @@ namespace Ralvoro.Corel
 
         public void ClearBoard()
         {
-            for (int i = 0; i < 0x1a; i++)
+            for (int i = 0; i < 26; i++)
             {
                 this.FPositions[i].Color = TSolvatoPlayerColor.dsNone;
                 this.FPositions[i].Count = 0;
@@ -103,7 +103,7 @@ namespace Ralvoro.Corel
 
         public void Clone(ISolvatoBoardPosition aCopy)
         {
-            for (int i = 0; i < 0x1a; i++)
+            for (int i = 0; i < 26; i++)
             {
                 aCopy[i, TSolvatoPlayerColor.dsHome].Set(this[i, TSolvatoPlayerColor.dsHome].Count, this[i, TSolvatoPlayerColor.dsHome].Color);
             }
@@ -112,7 +112,7 @@ namespace Ralvoro.Corel
         public void Deserialize(BinaryReader reader)
         {
             this.Reflect = reader.ReadBoolean();
-            for (int i = 0; i < 0x1a; i++)
+            for (int i = 0; i < 26; i++)
             {
                 this.FPositions[i].Deserialize(reader);
             }
@@ -124,9 +124,9 @@ namespace Ralvoro.Corel
             {
                 int count = this[i, TSolvatoPlayerColor.dsHome].Count;
                 TSolvatoPlayerColor color = this[i, TSolvatoPlayerColor.dsHome].Color;
-                int num3 = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Count;
-                TSolvatoPlayerColor color2 = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Color;
-                if ((count != num3) || (color != color2))
+                int otherCount = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Count;
+                TSolvatoPlayerColor otherColor = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Color;
+                if ((count != otherCount) || (color != otherColor))
                 {
                     return false;
                 }
@@ -144,15 +144,15 @@ namespace Ralvoro.Corel
 
         public int GetPips(TSolvatoPlayerColor aPlayerId)
         {
-            int num = 0;
-            for (int i = 0; i < 0x19; i++)
+            int pips = 0;
+            for (int i = 0; i < 25; i++)
             {
                 if (this[i, aPlayerId].Color == aPlayerId)
                 {
-                    num += (0x19 - i) * this[i, aPlayerId].Count;
+                    pips += (25 - i) * this[i, aPlayerId].Count;
                 }
             }
-            return num;
+            return pips;
         }
 
         public bool HasCheckerInBar(TSolvatoPlayerColor aPlayerId)
@@ -165,8 +165,8 @@ namespace Ralvoro.Corel
             for (int i = 0; i <= 25; i++)
             {
                 int count = this[i, TSolvatoPlayerColor.dsHome].Count;
-                int num3 = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Count;
-                if ((count != num3) && ((count < num3) || ((num3 != TSolvatoConst.IndicatorsHalfCount) && (num3 != TSolvatoConst.IndicatorsHalfCount - 1))))
+                int otherCount = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Count;
+                if ((count != otherCount) && ((count < otherCount) || ((otherCount != TSolvatoConst.IndicatorsHalfCount) && (otherCount != TSolvatoConst.IndicatorsHalfCount - 1))))
                 {
                     return false;
                 }
@@ -176,26 +176,26 @@ namespace Ralvoro.Corel
 
         public int OffCheckersCount(TSolvatoPlayerColor aPlayerId)
         {
-            int num = 0;
-            for (int i = 0; i < 0x19; i++)
+            int onBoard = 0;
+            for (int i = 0; i < 25; i++)
             {
                 if (this[i, aPlayerId].Color == aPlayerId)
                 {
-                    num += this[i, aPlayerId].Count;
+                    onBoard += this[i, aPlayerId].Count;
                 }
             }
-            return (15 - num);
+            return (15 - onBoard);
         }
 
         public void ReadState(TSolvatoStateList fStates, int anIndex)
         {
-            TSolvatoStateArray array = fStates.GetState(anIndex);
-            if (array != null)
+            TSolvatoStateArray state = fStates.GetState(anIndex);
+            if (state != null)
             {
-                for (int i = 0; i < 0x1a; i++)
+                for (int i = 0; i < 26; i++)
                 {
-                    this.FPositions[i].Count = array.State[i];
-                    if (array.State[i] != 0)
+                    this.FPositions[i].Count = state.State[i];
+                    if (state.State[i] != 0)
                     {
                         this.FPositions[i].Color = TSolvatoPlayerColor.dsBoth;
                     }
@@ -214,7 +214,7 @@ namespace Ralvoro.Corel
         public void Serialize(BinaryWriter writer)
         {
             writer.Write(this.Reflect);
-            for (int i = 0; i < 0x1a; i++)
+            for (int i = 0; i < 26; i++)
             {
                 this.FPositions[i].Serialize(writer);
             }
@@ -227,30 +227,30 @@ namespace Ralvoro.Corel
                 string str = "";
                 for (int i = 0; i <= 25; i++)
                 {
-                    byte num2 = (byte) this.FPositions[i].Count;
+                    byte slot = (byte) this.FPositions[i].Count;
                     if (this.FPositions[i].Color == TSolvatoPlayerColor.dsHome)
                     {
-                        num2 = (byte) (num2 << 4);
+                        slot = (byte) (slot << 4);
                     }
-                    str += TSolvatoStringUtils.StrPrint(num2);
+                    str += TSolvatoStringUtils.StrPrint(slot);
                 }
                 return str;
             }
             set
             {
                 string StrValue = value;
-                for (int i = 0; (StrValue != "") && (i < 0x1a); i++)
+                for (int i = 0; (StrValue != "") && (i < 26); i++)
                 {
-                    byte num2 = TSolvatoStringUtils.StrScanfByte(ref StrValue);
-                    if ((num2 & 240) != 0)
+                    byte slot = TSolvatoStringUtils.StrScanfByte(ref StrValue);
+                    if ((slot & 240) != 0)
                     {
                         this.FPositions[i].Color = TSolvatoPlayerColor.dsHome;
-                        this.FPositions[i].Count = num2 >> 4;
+                        this.FPositions[i].Count = slot >> 4;
                     }
                     else
                     {
-                        this.FPositions[i].Count = num2;
-                        if (num2 != 0)
+                        this.FPositions[i].Count = slot;
+                        if (slot != 0)
                         {
                             this.FPositions[i].Color = TSolvatoPlayerColor.dsOpponent;
                         }

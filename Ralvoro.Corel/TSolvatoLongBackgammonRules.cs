@@ -46,12 +46,12 @@ namespace Ralvoro.Corel
                         }
                         else if (aPosition.Like(aPositionTo))
                         {
-                            bool flag = true;
+                            bool isNew = true;
                             for (int j = 0; j < this.FFoundMoves.Count; j++)
                             {
-                                flag = flag && !(this.FFoundMoves[j] as TSolvatoMove).Equal(move);
+                                isNew = isNew && !(this.FFoundMoves[j] as TSolvatoMove).Equal(move);
                             }
-                            if (flag)
+                            if (isNew)
                             {
                                 // Stored as a clone, because move is reused on the next die.
                                 this.FFoundMoves.Add(move.Clone());
@@ -69,7 +69,7 @@ namespace Ralvoro.Corel
         /// </summary>
         private int FindFirstMovedChecker(ISolvatoBoardPosition aPositionFrom, ISolvatoBoardPosition aPositionTo, TSolvatoPlayerColor aColor, int beginFrom)
         {
-            for (int i = beginFrom + 1; i <= 0x19; i++)
+            for (int i = beginFrom + 1; i <= 25; i++)
             {
                 if ((aPositionFrom[i, aColor].Color == aColor) && ((aPositionFrom[i, aColor].Count > aPositionTo[i, aColor].Count) || (aPositionFrom[i, aColor].Count >= TSolvatoConst.IndicatorsHalfCount)))
                 {
@@ -95,22 +95,22 @@ namespace Ralvoro.Corel
             {
                 opponent = TSolvatoPlayerColor.dsOpponent;
             }
-            TSolvatoMove move = null;
-            TSolvatoMove move2 = null;
-            int num = -1000;
+            TSolvatoMove bestMove = null;
+            TSolvatoMove candidate = null;
+            int bestLead = -1000;
             for (int i = 0; i < this.FFoundMoves.Count; i++)
             {
                 ISolvatoBoardPosition position = aPositionFrom.Clone();
-                move2 = this.FFoundMoves[i] as TSolvatoMove;
-                move2.Applay(position);
-                int num3 = position.GetPips(opponent) - position.GetPips(aColor);
-                if (num < num3)
+                candidate = this.FFoundMoves[i] as TSolvatoMove;
+                candidate.Applay(position);
+                int lead = position.GetPips(opponent) - position.GetPips(aColor);
+                if (bestLead < lead)
                 {
-                    move = move2;
-                    num = num3;
+                    bestMove = candidate;
+                    bestLead = lead;
                 }
             }
-            return move;
+            return bestMove;
         }
 
         public ISolvatoBoardPosition StartPosition()
@@ -177,13 +177,13 @@ namespace Ralvoro.Corel
             // Bearing off: all of the colour's checkers must be at 19 or above. An overshoot past
             // exactly 25 is only allowed when no checker of this colour sits between 19 and the
             // source.
-            if (aMoveTo >= 0x19)
+            if (aMoveTo >= 25)
             {
                 if (!this.CanOffChecker(aBoardPosition, aBoardPosition[aMoveFrom, aPlayerId].Color))
                 {
                     return false;
                 }
-                if ((aMoveTo != 0x19) && this.HasLefterCheckerInHome(aBoardPosition, aMoveFrom, aPlayerId))
+                if ((aMoveTo != 25) && this.HasLefterCheckerInHome(aBoardPosition, aMoveFrom, aPlayerId))
                 {
                     return false;
                 }
@@ -196,7 +196,7 @@ namespace Ralvoro.Corel
 
         private bool HasLefterCheckerInHome(ISolvatoBoardPosition aPosition, int aMoveFrom, TSolvatoPlayerColor aPlayerId)
         {
-            for (int i = aMoveFrom - 1; i >= 0x13; i--)
+            for (int i = aMoveFrom - 1; i >= 19; i--)
             {
                 if (aPosition[aMoveFrom, aPlayerId].Color == aPosition[i, aPlayerId].Color)
                 {
@@ -219,7 +219,7 @@ namespace Ralvoro.Corel
         /// </summary>
         public bool StillCanDoMovement(TSolvatoMove move, ISolvatoBoardPosition aBoardPosition)
         {
-            for (int i = 1; i <= 0x18; i++)
+            for (int i = 1; i <= 24; i++)
             {
                 if (aBoardPosition[i, move.Color].Color == move.Color)
                 {
@@ -240,7 +240,7 @@ namespace Ralvoro.Corel
         /// </summary>
         public bool CanOffChecker(ISolvatoBoardPosition aPosition, TSolvatoPlayerColor aPlayerId)
         {
-            for (int i = 0; i <= 0x12; i++)
+            for (int i = 0; i <= 18; i++)
             {
                 if (aPosition[i, aPlayerId].Color == aPlayerId)
                 {

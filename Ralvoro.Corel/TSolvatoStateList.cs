@@ -12,8 +12,7 @@ namespace Ralvoro.Corel
 
         public void AddState(TSolvatoStateArray aState)
         {
-            object fStates = this.FStates.SyncRoot;
-            lock (fStates)
+            lock (this.FStates.SyncRoot)
             {
                 this.FStates.Add(aState);
             }
@@ -21,8 +20,7 @@ namespace Ralvoro.Corel
 
         public void ClearList()
         {
-            object fStates = this.FStates.SyncRoot;
-            lock (fStates)
+            lock (this.FStates.SyncRoot)
             {
                 this.FStates.Clear();
             }
@@ -34,14 +32,13 @@ namespace Ralvoro.Corel
         /// </summary>
         public void DoubleList()
         {
-            object fStates = this.FStates.SyncRoot;
-            lock (fStates)
+            lock (this.FStates.SyncRoot)
             {
                 int count = this.FStates.Count;
                 for (int i = 0; i < count; i++)
                 {
-                    TSolvatoStateArray array = this.FStates[i] as TSolvatoStateArray;
-                    this.FStates.Add(array.Clone());
+                    TSolvatoStateArray state = this.FStates[i] as TSolvatoStateArray;
+                    this.FStates.Add(state.Clone());
                 }
             }
         }
@@ -55,8 +52,7 @@ namespace Ralvoro.Corel
             {
                 return null;
             }
-            object fStates = this.FStates.SyncRoot;
-            lock (fStates)
+            lock (this.FStates.SyncRoot)
             {
                 if (this.FStates.Count <= anIndex)
                 {
@@ -70,8 +66,7 @@ namespace Ralvoro.Corel
         {
             get
             {
-                object fStates = this.FStates.SyncRoot;
-                lock (fStates)
+                lock (this.FStates.SyncRoot)
                 {
                     return this.FStates.Count;
                 }

@@ -20,7 +20,7 @@ namespace Ralvoro.Corel
         private bool FindPosibleMoves(TSolvatoMove aMove, ISolvatoBoardPosition aPositionFrom, ISolvatoBoardPosition aPositionTo, TSolvatoPlayerColor aColor)
         {
             ISolvatoBoardPosition aPosition = TSolvatoBoardPositionFactory.Create(RulesType.BACKGAMMON);
-            TSolvatoMove result2=null;
+            TSolvatoMove move=null;
             int beginFrom = -1;
             while (true)
             {
@@ -31,7 +31,7 @@ namespace Ralvoro.Corel
                 }
                 for (int dieNo = 0; dieNo <= 3; dieNo++)
                 {
-                    result2 = aMove.Clone();
+                    move = aMove.Clone();
                     aPosition = aPositionFrom.Clone();
 
                     if ((aMove.FDice[dieNo] != 0) && (aMove[dieNo].IsEmpty))
@@ -44,24 +44,24 @@ namespace Ralvoro.Corel
                                 TSolvatoPlayerColor hitPlayerId = aPosition[beginFrom + aMove.FDice[dieNo], aColor].Color;
                                 if ((hitPlayerId != aColor) && (hitPlayerId != TSolvatoPlayerColor.SolvatoPlayerNone))
                                 {
-                                    result2.AddMovement(beginFrom, beginFrom + aMove.FDice[dieNo], true);
+                                    move.AddMovement(beginFrom, beginFrom + aMove.FDice[dieNo], true);
                                 }
                                 else
                                 {
-                                    result2.AddMovement(beginFrom, beginFrom + aMove.FDice[dieNo], false);
+                                    move.AddMovement(beginFrom, beginFrom + aMove.FDice[dieNo], false);
                                 }
                             }
                             else
                             {
-                                result2.AddMovement(beginFrom, beginFrom + aMove.FDice[dieNo], false);
+                                move.AddMovement(beginFrom, beginFrom + aMove.FDice[dieNo], false);
                             }
                             aPosition.ApplayMovement(beginFrom, beginFrom + aMove.FDice[dieNo], aColor);
 
                             // Recurses while dice can still be played, as every playable die must
                             // be used; only finished moves are compared with the target.
-                            if (StillCanDoMovement(result2, aPosition))
+                            if (StillCanDoMovement(move, aPosition))
                             {
-                                FindPosibleMoves(result2, aPosition, aPositionTo, aColor);
+                                FindPosibleMoves(move, aPosition, aPositionTo, aColor);
                             }
                             else if (aPosition.Like(aPositionTo))
                             {
@@ -70,11 +70,11 @@ namespace Ralvoro.Corel
                                 // different order are dropped here.
                                 for (int anteMoveNo = 0; anteMoveNo < FFoundMoves.Count; anteMoveNo++)
                                 {
-                                    different = different && !(FFoundMoves[anteMoveNo] as TSolvatoMove).Equal(result2);
+                                    different = different && !(FFoundMoves[anteMoveNo] as TSolvatoMove).Equal(move);
                                 }
                                 if (different)
                                 {
-                                    FFoundMoves.Add(result2.Clone());
+                                    FFoundMoves.Add(move.Clone());
                                 }
                             }
                         }

@@ -5,19 +5,19 @@ namespace Ralvoro.Corel
     /// </summary>
     public class TSolvatoStateArray
     {
-        public int[] State = new int[0x1a];
+        public int[] State = new int[26];
 
         /// <summary>
         /// A deep copy of the counts.
         /// </summary>
         public TSolvatoStateArray Clone()
         {
-            TSolvatoStateArray array = new TSolvatoStateArray();
-            for (int i = 0; i < 0x1a; i++)
+            TSolvatoStateArray copy = new TSolvatoStateArray();
+            for (int i = 0; i < 26; i++)
             {
-                array.State[i] = this.State[i];
+                copy.State[i] = this.State[i];
             }
-            return array;
+            return copy;
         }
     }
 }

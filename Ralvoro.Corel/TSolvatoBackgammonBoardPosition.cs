@@ -14,7 +14,7 @@ namespace Ralvoro.Corel
     {
         public TSolvatoBackgammonBoardPosition(bool aReflect)
         {
-            for (int i = 0; i < 0x1a; i++)
+            for (int i = 0; i < 26; i++)
             {
                 this.FPositions[i] = new TSolvatoCheckerPosition();
             }
@@ -23,7 +23,7 @@ namespace Ralvoro.Corel
 
         public TSolvatoBackgammonBoardPosition()
         {
-            for (int i = 0; i < 0x1a; i++)
+            for (int i = 0; i < 26; i++)
             {
                 this.FPositions[i] = new TSolvatoCheckerPosition();
             }
@@ -31,7 +31,7 @@ namespace Ralvoro.Corel
         }
 
         /// <summary>
-        /// Index 0x19 (25) is off the board. A move to 25 or beyond only removes the checker from
+        /// Index 25 is off the board. A move to 25 or beyond only removes the checker from
         /// its source and changes nothing else. Always returns true; no legality check is made
         /// here.
         /// </summary>
@@ -40,7 +40,7 @@ namespace Ralvoro.Corel
             // The source is decremented before the colour comparison below, so a source that
             // empties still keeps its colour until the last step.
             this[aMoveFrom, aPlayerId].Count--;
-            if (aMoveTo < 0x19)
+            if (aMoveTo < 25)
             {
                 if ((this[aMoveTo, aPlayerId].Color == TSolvatoPlayerColor.dsNone) || (this[aMoveTo, aPlayerId].Color == this[aMoveFrom, aPlayerId].Color))
                 {
@@ -52,15 +52,15 @@ namespace Ralvoro.Corel
                     // at position 25 of the mover's view, and that slot is given the opponent's
                     // colour.
                     this[aMoveTo, aPlayerId].Count = 1;
-                    this[0x19, aPlayerId].Count++;
+                    this[25, aPlayerId].Count++;
                     switch (aPlayerId)
                     {
                         case TSolvatoPlayerColor.dsHome:
-                            this[0x19, aPlayerId].Color = TSolvatoPlayerColor.dsOpponent;
+                            this[25, aPlayerId].Color = TSolvatoPlayerColor.dsOpponent;
                             break;
 
                         case TSolvatoPlayerColor.dsOpponent:
-                            this[0x19, aPlayerId].Color = TSolvatoPlayerColor.dsHome;
+                            this[25, aPlayerId].Color = TSolvatoPlayerColor.dsHome;
                             break;
                     }
                 }
@@ -82,7 +82,7 @@ namespace Ralvoro.Corel
         /// </summary>
         public void ClearBoard()
         {
-            for (int i = 0; i < 0x1a; i++)
+            for (int i = 0; i < 26; i++)
             {
                 this.FPositions[i].Color = TSolvatoPlayerColor.dsNone;
                 this.FPositions[i].Count = 0;
@@ -104,13 +104,13 @@ namespace Ralvoro.Corel
         /// </summary>
         public void Clone(ISolvatoBoardPosition ACopy)
         {
-            for (int i = 0; i < 0x1a; i++)
+            for (int i = 0; i < 26; i++)
             {
                 // Copies values into the existing objects of the target, so the two boards never
                 // share checker objects.
                 TSolvatoCheckerPosition position = this[i, TSolvatoPlayerColor.dsHome];
-                TSolvatoCheckerPosition position2 = ACopy[i, TSolvatoPlayerColor.dsHome];
-                position2.Set(position.Count, position.Color);
+                TSolvatoCheckerPosition copyPosition = ACopy[i, TSolvatoPlayerColor.dsHome];
+                copyPosition.Set(position.Count, position.Color);
             }
         }
 
@@ -120,7 +120,7 @@ namespace Ralvoro.Corel
         public void Deserialize(BinaryReader reader)
         {
             this.Reflect = reader.ReadBoolean();
-            for (int i = 0; i < 0x1a; i++)
+            for (int i = 0; i < 26; i++)
             {
                 this.FPositions[i].Deserialize(reader);
             }
@@ -135,9 +135,9 @@ namespace Ralvoro.Corel
             {
                 int count = this[i, TSolvatoPlayerColor.dsHome].Count;
                 TSolvatoPlayerColor color = this[i, TSolvatoPlayerColor.dsHome].Color;
-                int num3 = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Count;
-                TSolvatoPlayerColor color2 = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Color;
-                if ((count != num3) || (color != color2))
+                int otherCount = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Count;
+                TSolvatoPlayerColor otherColor = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Color;
+                if ((count != otherCount) || (color != otherColor))
                 {
                     return false;
                 }
@@ -159,13 +159,13 @@ namespace Ralvoro.Corel
                 {
                     color = TSolvatoPlayerColor.dsBoth;
                 }
-                int num3 = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Count;
-                TSolvatoPlayerColor color2 = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Color;
-                if (color2 != TSolvatoPlayerColor.dsNone)
+                int otherCount = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Count;
+                TSolvatoPlayerColor otherColor = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Color;
+                if (otherColor != TSolvatoPlayerColor.dsNone)
                 {
-                    color2 = TSolvatoPlayerColor.dsBoth;
+                    otherColor = TSolvatoPlayerColor.dsBoth;
                 }
-                if ((count != num3) || (color != color2))
+                if ((count != otherCount) || (color != otherColor))
                 {
                     return false;
                 }
@@ -179,15 +179,15 @@ namespace Ralvoro.Corel
         /// </summary>
         public int GetPips(TSolvatoPlayerColor aPlayerId)
         {
-            int num = 0;
-            for (int i = 0; i < 0x19; i++)
+            int pips = 0;
+            for (int i = 0; i < 25; i++)
             {
                 if (this[i, aPlayerId].Color == aPlayerId)
                 {
-                    num += (0x19 - i) * this[i, aPlayerId].Count;
+                    pips += (25 - i) * this[i, aPlayerId].Count;
                 }
             }
-            return num;
+            return pips;
         }
 
         public bool HasCheckerInBar(TSolvatoPlayerColor aPlayerId)
@@ -205,8 +205,8 @@ namespace Ralvoro.Corel
             for (int i = 0; i <= 25; i++)
             {
                 int count = this[i, TSolvatoPlayerColor.dsHome].Count;
-                int num3 = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Count;
-                if ((count != num3) && ((count < num3) || ((num3 != TSolvatoConst.IndicatorsHalfCount) && (num3 != TSolvatoConst.IndicatorsHalfCount - 1))))
+                int otherCount = anOtherBoard[i, TSolvatoPlayerColor.dsHome].Count;
+                if ((count != otherCount) && ((count < otherCount) || ((otherCount != TSolvatoConst.IndicatorsHalfCount) && (otherCount != TSolvatoConst.IndicatorsHalfCount - 1))))
                 {
                     return false;
                 }
@@ -220,15 +220,15 @@ namespace Ralvoro.Corel
         /// </summary>
         public int OffCheckersCount(TSolvatoPlayerColor aPlayerId)
         {
-            int num = 0;
-            for (int i = 0; i < 0x19; i++)
+            int onBoard = 0;
+            for (int i = 0; i < 25; i++)
             {
                 if (this[i, aPlayerId].Color == aPlayerId)
                 {
-                    num += this[i, aPlayerId].Count;
+                    onBoard += this[i, aPlayerId].Count;
                 }
             }
-            return (15 - num);
+            return (15 - onBoard);
         }
 
         /// <summary>
@@ -237,13 +237,13 @@ namespace Ralvoro.Corel
         /// </summary>
         public void ReadState(TSolvatoStateList fStates, int anIndex)
         {
-            TSolvatoStateArray array = fStates.GetState(anIndex);
-            if (array != null)
+            TSolvatoStateArray state = fStates.GetState(anIndex);
+            if (state != null)
             {
-                for (int i = 0; i < 0x1a; i++)
+                for (int i = 0; i < 26; i++)
                 {
-                    this.FPositions[i].Count = array.State[i];
-                    if (array.State[i] != 0)
+                    this.FPositions[i].Count = state.State[i];
+                    if (state.State[i] != 0)
                     {
                         this.FPositions[i].Color = TSolvatoPlayerColor.dsBoth;
                     }
@@ -264,7 +264,7 @@ namespace Ralvoro.Corel
         public void Serialize(BinaryWriter writer)
         {
             writer.Write(this.Reflect);
-            for (int i = 0; i < 0x1a; i++)
+            for (int i = 0; i < 26; i++)
             {
                 this.FPositions[i].Serialize(writer);
             }
@@ -282,12 +282,12 @@ namespace Ralvoro.Corel
                 string str = "";
                 for (int i = 0; i <= 25; i++)
                 {
-                    byte num2 = (byte) this.FPositions[i].Count;
+                    byte slot = (byte) this.FPositions[i].Count;
                     if (this.FPositions[i].Color == TSolvatoPlayerColor.dsHome)
                     {
-                        num2 = (byte) (num2 << 4);
+                        slot = (byte) (slot << 4);
                     }
-                    str += TSolvatoStringUtils.StrPrint(num2);
+                    str += TSolvatoStringUtils.StrPrint(slot);
                 }
                 return str;
             }
@@ -297,18 +297,18 @@ namespace Ralvoro.Corel
                 // Stops early on a short string, and slots that were not read keep their old
                 // values. A nonzero high nibble means home, and in that case the low nibble is
                 // dropped.
-                for (int i = 0; (StrValue != "") && (i < 0x1a); i++)
+                for (int i = 0; (StrValue != "") && (i < 26); i++)
                 {
-                    byte num2 = TSolvatoStringUtils.StrScanfByte(ref StrValue);
-                    if ((num2 & 240) != 0)
+                    byte slot = TSolvatoStringUtils.StrScanfByte(ref StrValue);
+                    if ((slot & 240) != 0)
                     {
                         this.FPositions[i].Color = TSolvatoPlayerColor.dsHome;
-                        this.FPositions[i].Count = num2 >> 4;
+                        this.FPositions[i].Count = slot >> 4;
                     }
                     else
                     {
-                        this.FPositions[i].Count = num2;
-                        if (num2 != 0)
+                        this.FPositions[i].Count = slot;
+                        if (slot != 0)
                         {
                             this.FPositions[i].Color = TSolvatoPlayerColor.dsOpponent;
                         }
