@@ -60,7 +60,7 @@ namespace Ralvoro.DiceSet
         public TSolvatoDice(byte aDie1, byte aDie2) { Die1 = aDie1;  Die2 = aDie2; }
 
         //---------------------
-        public int ToInt32() { return ((int)Die1)*10 + (int)Die2; }
+        public int ToInt32() { return Die1*10 + Die2; }
         public short ToInt16() { return (short)ToInt32(); }
         public byte ToByte() { return (byte)ToInt32(); }
 
@@ -346,10 +346,8 @@ public Guid Guid = Guid.Empty;
             int i = 0;
             if (FDiceSets.Count > 0) 
             { IEnumerator ie = FDiceSets.Values.GetEnumerator();
-                ISolvatoDiceSet ds;	
                 while(ie.MoveNext()) 
-                { ds       = ie.Current as ISolvatoDiceSet;
-                    result[i++] = ds; }
+                    result[i++] = ie.Current as ISolvatoDiceSet;
             }
 
             return result;
@@ -361,7 +359,7 @@ public Guid Guid = Guid.Empty;
             ISolvatoDiceSet result = null;
             // Creating an existing guid returns the stored set instead of making a second; the
             // info is updated in both cases.
-            if (FDiceSets.ContainsKey(anInfo.Guid)) result = FDiceSets[anInfo.Guid] as ISolvatoDiceSet;
+            if (FDiceSets.ContainsKey(anInfo.Guid)) result = FDiceSets[anInfo.Guid];
             else 
                 result = AddDiceSet(anInfo.Guid);
     
@@ -374,7 +372,7 @@ public Guid Guid = Guid.Empty;
         {
             ISolvatoDiceSet dice = null;
 
-            if (FDiceSets.ContainsKey(aDiceSetGuid)) dice = FDiceSets[aDiceSetGuid] as ISolvatoDiceSet;
+            if (FDiceSets.ContainsKey(aDiceSetGuid)) dice = FDiceSets[aDiceSetGuid];
             if (dice != null) 
             {
                 // Hands back a copy, so callers changing it do not alter the set's own info; an
@@ -393,7 +391,7 @@ public Guid Guid = Guid.Empty;
             // An existing set keeps its own IdenticalOpenRoll; the flag passed in applies only
             // when the set is created here.
             if (FDiceSets.ContainsKey(aDiceSetGuid)) 
-            { return (FDiceSets[aDiceSetGuid] as ISolvatoDiceSet).GetIterator(match_guid); }
+            { return FDiceSets[aDiceSetGuid].GetIterator(match_guid); }
             else
             { ISolvatoDiceSet set = AddDiceSet(aDiceSetGuid);
                 set.IdenticalOpenRoll = identicalOpenRoll;
