@@ -52,8 +52,7 @@ namespace Ralvoro.DiceSet.FileStore
         writer.Write(FDiceSets.Count);
         foreach (ISolvatoDiceSet dss in FDiceSets.Values)
         {
-          ISolvatoSerializableObject so = (ISolvatoSerializableObject)dss;
-          so.Serialize(writer);
+          dss.Serialize(writer);
         }
       }
       finally
@@ -105,7 +104,7 @@ namespace Ralvoro.DiceSet.FileStore
       ISolvatoDiceSet FoundDiceSet = null;
       if (FDiceSets.ContainsKey(anInfo.Guid))
       {
-        FoundDiceSet = (ISolvatoDiceSet)FDiceSets[anInfo.Guid];
+        FoundDiceSet = FDiceSets[anInfo.Guid];
       }
       if (FoundDiceSet != null)
       {

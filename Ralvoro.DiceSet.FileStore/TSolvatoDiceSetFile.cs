@@ -108,7 +108,7 @@ namespace Ralvoro.DiceSet.FileStore
       for (int pos = 0; pos < this.GameCount; pos++)
       {
         TSolvatoDiceSetGame game = (TSolvatoDiceSetGame)this.FDiceSetGames[pos];
-        ((ISolvatoSerializableObject)game).Serialize(writer);
+        game.Serialize(writer);
       }
     }
   }
