@@ -154,7 +154,7 @@ namespace Ralvoro.Timer
         /// </summary>
         public void Pause()
         {
-            FTimer.Change(Timeout.Infinite, Timeout.Infinite); ; //The timer callback method is no longer called
+            FTimer.Change(Timeout.Infinite, Timeout.Infinite); //The timer callback method is no longer called
         }
         public void Switch()
         {
