@@ -215,8 +215,7 @@ namespace Ralvoro.Types {
             Result = Result + string.Format("best of {0} games", WinCondition);
             break;
         }
-        var temp = Result;
-        Result = temp + string.Format("\nWHITE : {0}" +"\n wins {1} games, {2} scores" +
+        Result = Result + string.Format("\nWHITE : {0}" +"\n wins {1} games, {2} scores" +
                    "\nBLACK : {3}" +
         "\n wins {4} games, {5} scores",
           White.Name, White.GameWins, White.Points,
@@ -276,7 +275,7 @@ namespace Ralvoro.Types {
     }
 
     /// <summary>
-    /// Copies FRandomType and FRandomiser are not copied, so the target keeps its own random
+    /// FRandomType and FRandomiser are not copied, so the target keeps its own random
     /// generator. The private flags are copied raw, so the derived getters are then evaluated
     /// against the copied MatchType and DiceSet.
     /// </summary>
