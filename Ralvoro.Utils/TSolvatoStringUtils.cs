@@ -29,10 +29,10 @@ namespace Ralvoro.Utils
             int result = 0;
             do
             {
-                byte tmpC = ReadBinByte(ref AStr);
+                byte code = ReadBinByte(ref AStr);
                 // Subtracting 48, the code of '0', turns a digit character into its value. For
                 // example, "123x" gives 123 and leaves "x".
-                result = result * 10 + (tmpC - 48);
+                result = result * 10 + (code - 48);
             } while ((AStr.Length > 0) && (AStr[0] >= '0') && (AStr[0] <= '9'));
 
             return result;
@@ -122,11 +122,11 @@ namespace Ralvoro.Utils
 
         public static string StrScanfLengthStr(ref string ASourceStr)
         {
-            short tmpS = TSolvatoStringUtils.StrScanfWord(ref ASourceStr);
+            short length = TSolvatoStringUtils.StrScanfWord(ref ASourceStr);
             // The prefix counts characters, not bytes. A prefix longer than the remaining text
             // makes Substring throw.
-            string result = ASourceStr.Substring(0, tmpS);
-            ASourceStr = ASourceStr.Remove(0, tmpS);
+            string result = ASourceStr.Substring(0, length);
+            ASourceStr = ASourceStr.Remove(0, length);
 
             return result;
         }
