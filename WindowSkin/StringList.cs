@@ -80,18 +80,18 @@ namespace WindowSkin
             }
             set
             {
-                // flag records whether the selection or the view moved; it alone triggers the
+                // changed records whether the selection or the view moved; it alone triggers the
                 // repaint and the event.
-                bool flag = false;
+                bool changed = false;
                 // protect metod Selected Index
                 if (value >= Items.Count)
                 {
-                    flag = FSelectedIndex != Items.Count - 1;
+                    changed = FSelectedIndex != Items.Count - 1;
                     FSelectedIndex = Items.Count - 1;
                 }
                 else if (value >= (-1))
                 {
-                    flag = FSelectedIndex != value;
+                    changed = FSelectedIndex != value;
                     FSelectedIndex = value;
                 }
 
@@ -103,12 +103,12 @@ namespace WindowSkin
                     ViewFrom = (FSelectedIndex - (ListHeight / FItemHeight))+1;
                     // A scroll counts as a change, so the event also fires when only the view
                     // moved.
-                    flag = true;
+                    changed = true;
                 }
                 else if ((FSelectedIndex < ViewFrom) && (FSelectedIndex >= 0))
                 {
                     ViewFrom = FSelectedIndex;
-                    flag = true;
+                    changed = true;
                 }
                 else if ((ListHeight / FItemHeight) >= Items.Count)
                 {
@@ -120,7 +120,7 @@ namespace WindowSkin
                     // the current item count.
                     ViewFrom = ViewFrom;
                 }
-                if (flag)
+                if (changed)
                 {
                     Invalidate();
                     if (OnSelectedIndexChanged != null)
