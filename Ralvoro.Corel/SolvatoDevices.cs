@@ -124,7 +124,7 @@ namespace Ralvoro.Corel
     public abstract class TSolvatoDatagram
     {
         public byte STX;
-        public byte EXT;
+        public byte ETX;
 
         public abstract TSolvatoDatagram Clone();
         public abstract bool Parse(ref String AStr);
@@ -174,7 +174,7 @@ namespace Ralvoro.Corel
         public TSolvatoDatagram()
         {
             STX = 0x02;
-            EXT = 0x03;
+            ETX = 0x03;
         }
     }
 
@@ -192,7 +192,7 @@ namespace Ralvoro.Corel
         {
             TSolvatoDatagramLED result = new TSolvatoDatagramLED();
             result.STX = this.STX;
-            result.EXT = this.EXT;
+            result.ETX = this.ETX;
             result.L = this.L;
             result.E = this.E;
             result.D = this.D;
@@ -213,7 +213,7 @@ namespace Ralvoro.Corel
             D = TSolvatoStringUtils.ReadBinByte(ref AStr);
             L1 = (UInt16)TSolvatoStringUtils.ReadCardinal(ref AStr);
             L2 = (UInt16)TSolvatoStringUtils.ReadCardinal(ref AStr);
-            EXT = TSolvatoStringUtils.ReadBinByte(ref AStr);
+            ETX = TSolvatoStringUtils.ReadBinByte(ref AStr);
             return true;
         }
 

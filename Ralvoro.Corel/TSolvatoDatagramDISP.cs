@@ -42,7 +42,7 @@ namespace Ralvoro.Corel
         {
             TSolvatoDatagramDISP res = new TSolvatoDatagramDISP();
             res.STX = this.STX;
-            res.EXT = this.EXT;
+            res.ETX = this.ETX;
             res.P = this.P;
             res.PlayerId = this.PlayerId;
             res.D = this.D;

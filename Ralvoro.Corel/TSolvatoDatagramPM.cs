@@ -63,7 +63,7 @@ namespace Ralvoro.Corel
             // F gets its own array so the clone and the original never share move data.
             TSolvatoDatagramPM res = new TSolvatoDatagramPM();
             res.STX = this.STX;
-            res.EXT = this.EXT;
+            res.ETX = this.ETX;
             res.P = this.P;
             res.M = this.M;
             res.Z = this.Z;
@@ -88,7 +88,7 @@ namespace Ralvoro.Corel
         override public bool Parse(ref string AStr)
         {
             // Fields are read in the order ToString writes them: STX, 'P', 'M', then 18 numbers
-            // each followed by one byte, and the last byte is stored as EXT.
+            // each followed by one byte, and the last byte is stored as ETX.
             STX = TSolvatoStringUtils.ReadBinByte(ref AStr);
             P = TSolvatoStringUtils.ReadBinByte(ref AStr);
             M = TSolvatoStringUtils.ReadBinByte(ref AStr);
@@ -108,9 +108,9 @@ namespace Ralvoro.Corel
             TSolvatoStringUtils.ReadBinByte(ref AStr);
             U = (ushort)TSolvatoStringUtils.ReadCardinal(ref AStr);
             TSolvatoStringUtils.ReadBinByte(ref AStr);
-            // Id has no byte read after it, so the next byte read becomes EXT.
+            // Id has no byte read after it, so the next byte read becomes ETX.
             Id = TSolvatoStringUtils.ReadCardinal(ref AStr);
-            EXT = TSolvatoStringUtils.ReadBinByte(ref AStr);
+            ETX = TSolvatoStringUtils.ReadBinByte(ref AStr);
             return (true);
         }
 

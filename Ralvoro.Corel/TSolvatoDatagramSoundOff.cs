@@ -18,7 +18,7 @@ namespace Ralvoro.Corel
             // instead of the SoundOn Clone being used.
             TSolvatoDatagramSoundOff res = new TSolvatoDatagramSoundOff();
             res.STX = this.STX;
-            res.EXT = this.EXT;
+            res.ETX = this.ETX;
             res.B = this.B;
             res.PlayerId = this.PlayerId;
             return (res);

@@ -27,7 +27,7 @@ namespace Ralvoro.Corel
         {
             TSolvatoDatagramSoundOn res = new TSolvatoDatagramSoundOn();
             res.STX = this.STX;
-            res.EXT = this.EXT;
+            res.ETX = this.ETX;
             res.B = this.B;
             res.PlayerId = this.PlayerId;
             return (res);

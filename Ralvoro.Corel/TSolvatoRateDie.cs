@@ -169,10 +169,8 @@ namespace Ralvoro.Corel
 		public void Serialize(System.IO.BinaryWriter writer)
 		{
 			writer.Write(this.FRateLevel);   //byte
-            byte lastOwner = (byte)this.FLastOwner;
-			writer.Write(lastOwner);  //byte
-            byte playerOwner = (byte)this.FPlayerOwner;
-			writer.Write(playerOwner);   //byte
+			writer.Write((byte)this.FLastOwner);  //byte
+			writer.Write((byte)this.FPlayerOwner);   //byte
 			writer.Write(this.FRateInTheGame);//bool
             writer.Write(this.FMaxRateForBlack); //byte
             writer.Write(this.FMaxRateForWhite); //byte
@@ -181,10 +179,8 @@ namespace Ralvoro.Corel
 		public void Deserialize(System.IO.BinaryReader reader)
 		{
 			this.FRateLevel   = reader.ReadByte();   //byte
-            byte lastOwner    = reader.ReadByte();  //byte
-            this.FLastOwner   = (TSolvatoPlayerColor)lastOwner;
-            byte playerOwner  = reader.ReadByte();   //byte
-            this.FPlayerOwner = (TSolvatoPlayerColor)playerOwner;
+            this.FLastOwner   = (TSolvatoPlayerColor)reader.ReadByte();  //byte
+            this.FPlayerOwner = (TSolvatoPlayerColor)reader.ReadByte();   //byte
 			this.FRateInTheGame = reader.ReadBoolean();//bool
             this.FMaxRateForBlack = reader.ReadByte(); //byte
             this.FMaxRateForWhite = reader.ReadByte(); //byte
