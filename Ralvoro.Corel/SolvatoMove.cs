@@ -393,8 +393,7 @@ namespace Ralvoro.Corel
                 this.Movements[i].MoveFrom = reader.ReadInt32();
                 this.Movements[i].MoveTo = reader.ReadInt32();
                 this.Movements[i].Color = (TSolvatoPlayerColor)reader.ReadByte();
-                Byte tmp = reader.ReadByte();
-                this.Movements[i].Strike = (tmp == 1);
+                this.Movements[i].Strike = (reader.ReadByte() == 1);
             }
         }
 
@@ -732,12 +731,12 @@ namespace Ralvoro.Corel
             if (aStr.Length == 2)
             {
                 aMove = new TSolvatoSkipMove(aPlayerId, aMoveNo, aSeconds, null);
-                (aMove as TSolvatoSkipMove).ParseSgfString(aStr);
+                aMove.ParseSgfString(aStr);
             }
             else
             {
                 aMove = new TSolvatoMoveMove(aPlayerId, aMoveNo, aSeconds, null);
-                (aMove as TSolvatoMoveMove).ParseSgfString(aStr);
+                aMove.ParseSgfString(aStr);
             }
 
             return true;
