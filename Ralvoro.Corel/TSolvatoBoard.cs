@@ -47,7 +47,7 @@ namespace Ralvoro.Corel
 			CurrentState.MoveNo=0;
 			CurrentState.CurrentSound = TSolvatoSound.bsNone;
 			// Setting RulesType replaces FRules and creates a board position, so this must come
-			// before line 51, which reads Rules.RulesType through FRules.
+			// before the position below, which reads Rules.RulesType through FRules.
 			RulesType = RulesType.grtBackgammon;
 			// This repeats the position creation the RulesType setter has just done. It does not
 			// go through SetState, so the board is an empty factory position and not
